@@ -1,0 +1,6 @@
+namespace ElvoNor.Converters
+{
+    class ColorToBrushConverter
+    {
+    }
+}

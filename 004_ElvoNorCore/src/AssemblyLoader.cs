@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using ElvoNor.Core.Static;
+using ElvoNor.Core.Web;
+using ElvoNor.Localization;
+
+namespace ElvoNor.Core
+{
+    public class AssemblyLoader
+    {
+        private readonly HttpRequestController _httpRequestController;
+
+        public AssemblyLoader(HttpRequestController httpRequestController)
+        {
+            _httpRequestController = httpRequestController;
+        }
+
+        public async Task TryLoadAssembly(Action<string> callback)
+        {
+            string assemblyFullName = Path.Combine(MagicStrings.AiO_LocalDownloads,
+                "ElvoNor.Resources.dll");
+            if (!File.Exists(assemblyFullName))
+            {
+                callback.Invoke(Resource1.DownloadingImageLibrary);
+                await _httpRequestController.ZentalioCDNWebService.DownloadFileAnalytics(
+                    new Uri("zentalio-aio-installer-backgrounds-v1", UriKind.RelativeOrAbsolute),
+                    assemblyFullName
+                );
+            }
+
+            Assembly.LoadFrom(assemblyFullName);
+        }
+    }
+}

@@ -8,6 +8,7 @@ namespace ElvoNor.Core.Enums
         Stable = 0,
         Beta = 1,
         Development = 2,
-        Canary = 3
+        Canary = 3,
+        Internal = 4
     }
 }

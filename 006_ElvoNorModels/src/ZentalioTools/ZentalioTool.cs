@@ -28,13 +28,13 @@ namespace ElvoNor.Models.ZentalioTools
         private readonly Dictionary<ZentalioToolState, string>
             _zentalioToolStateToString = new Dictionary<ZentalioToolState, string>
             {
-                {ZentalioToolState.N_A, Resource1.NotSupported},
-                {ZentalioToolState.MissingDownload, Resource1.NotDownloaded},
-                {ZentalioToolState.NewInstallerAvailable, Resource1.Downloaded},
+                {ZentalioToolState.NotSupported, Resource1.NotSupported},
+                {ZentalioToolState.NotDownloaded, Resource1.NotDownloaded},
+                {ZentalioToolState.Downloaded, Resource1.Downloaded},
                 {ZentalioToolState.NotInstalled, Resource1.NotInstalled},
-                {ZentalioToolState.Outdated, Resource1.Outdated},
+                {ZentalioToolState.OutDated, Resource1.Outdated},
                 {ZentalioToolState.UpToDate, Resource1.UpToDate},
-                {ZentalioToolState.NewerThanAvailableByZentalio, Resource1.Subscriber}
+                {ZentalioToolState.Subscriber, Resource1.Subscriber}
             };
 
         [JsonIgnore]
@@ -174,7 +174,7 @@ namespace ElvoNor.Models.ZentalioTools
         public string LatestVersion { get; set; }
 
         /// <summary>
-        /// Always false, so ResolveState never yields N_A and IsNotInstaller reduces to
+        /// Always false, so ResolveState never yields NotSupported and IsNotInstaller reduces to
         /// !IsInstaller &amp;&amp; !IsDownloaded.
         /// </summary>
         [JsonIgnore]
@@ -424,19 +424,19 @@ namespace ElvoNor.Models.ZentalioTools
         {
             if (IsNotSupported)
             {
-                return ZentalioToolState.N_A;
+                return ZentalioToolState.NotSupported;
             }
 
             // With IsNotSupported always false, a file that is neither an installer nor present in
-            // the bin folder is reported as a missing download.
+            // the bin folder is reported as NotDownloaded.
             if (!IsInstaller && !IsDownloaded)
             {
-                return ZentalioToolState.MissingDownload;
+                return ZentalioToolState.NotDownloaded;
             }
 
             if (IsDownloaded)
             {
-                return ZentalioToolState.NewInstallerAvailable;
+                return ZentalioToolState.Downloaded;
             }
 
             // "N/A" is the marker GetInformation stores when the registry holds no entry for this
@@ -453,7 +453,7 @@ namespace ElvoNor.Models.ZentalioTools
 
             if (installedVersion < latestVersion)
             {
-                return ZentalioToolState.Outdated;
+                return ZentalioToolState.OutDated;
             }
 
             if (installedVersion == latestVersion)
@@ -463,7 +463,7 @@ namespace ElvoNor.Models.ZentalioTools
 
             if (installedVersion > latestVersion)
             {
-                return ZentalioToolState.NewerThanAvailableByZentalio;
+                return ZentalioToolState.Subscriber;
             }
 
             // Reached only if a comparison involves NaN.
@@ -488,8 +488,8 @@ namespace ElvoNor.Models.ZentalioTools
             IsUninstalled = IsInstaller && State == ZentalioToolState.NotInstalled;
             // A present download counts as latest whatever the installed version is.
             IsLatest = IsDownloaded || State == ZentalioToolState.UpToDate;
-            IsOutdated = State == ZentalioToolState.Outdated;
-            IsSubscriber = State == ZentalioToolState.NewerThanAvailableByZentalio;
+            IsOutdated = State == ZentalioToolState.OutDated;
+            IsSubscriber = State == ZentalioToolState.Subscriber;
             HasDescription = Description != null;
 
             HasReadme = File.Exists(ReadmePath);

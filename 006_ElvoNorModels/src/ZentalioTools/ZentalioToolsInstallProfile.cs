@@ -175,7 +175,7 @@ namespace ElvoNor.Models.ZentalioTools
 
         /// <summary>
         /// Returns true when any included tool with a non-empty dependency list names _m; with
-        /// checkInstalled, tools already in the Installed state are ignored.
+        /// checkInstalled, tools already installed (a state above NotInstalled) are ignored.
         /// </summary>
         private bool UnlockCheck(ZentalioTool _m, bool checkInstalled = false)
         {
@@ -186,7 +186,7 @@ namespace ElvoNor.Models.ZentalioTools
                 // But just found it admittedly would be better to stick it behind some checks and call it a day.
                 if (_i.Included && _i.Dependencies != null && _i.Dependencies.Count > 0)
                 {
-                    if (checkInstalled && _i.State == ZentalioToolState.Installed)
+                    if (checkInstalled && _i.State > ZentalioToolState.NotInstalled)
                     {
                         continue;
                     }

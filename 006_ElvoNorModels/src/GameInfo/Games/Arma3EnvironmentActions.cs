@@ -1,5 +1,4 @@
 using ElvoNor.Core.Enums;
-using ElvoNor.Core.Models;
 using ElvoNor.Core.Pipes;
 using ElvoNor.Core.Static;
 using ElvoNor.Models.Workspace;
@@ -74,7 +73,7 @@ namespace ElvoNor.Models.GameInfo.Games
                     var dirName = Path.GetFileName(dir);
                     // Every folder under the shared source is linked into the workspace one at a
                     // time, waiting for the background runner after each request.
-                    await backgroundRunner.SendRequest($"AiO_SymLink:\"{Path.Combine(workspace.Path, dirName)}\",\"{dir}\"", moralSupport: true);
+                    await backgroundRunner.SendRequest($"AiO_SymLink:\"{Path.Combine(workspace.Path, dirName)}\",\"{dir}\"", raw: true);
                     await backgroundRunner.WaitForMessages();
                 }
             }

@@ -19,7 +19,7 @@ namespace ElvoNor.Models.GameInfo.Games
         public override async Task<bool> RequirementChecks(IWorkspace workspace, IBackgroundRunner backgroundRunner, IWorkspace currentWorkspace = null)
         {
             // check for base requirements
-            if (await base.RequirementChecks(workspace, backgroundRunner) == false) return false;
+            if (await base.RequirementChecks(workspace, backgroundRunner, currentWorkspace) == false) return false;
 
             // check for game specific
 
@@ -70,7 +70,7 @@ namespace ElvoNor.Models.GameInfo.Games
                     var dirName = Path.GetFileName(dir);
                     // Each source folder is linked into the workspace, waiting for the runner
                     // after each request.
-                    await backgroundRunner.SendRequest($"AiO_SymLink:\"{Path.Combine(workspace.Path, dirName)}\",\"{dir}\"", moralSupport: true);
+                    await backgroundRunner.SendRequest($"AiO_SymLink:\"{Path.Combine(workspace.Path, dirName)}\",\"{dir}\"", raw: true);
                     await backgroundRunner.WaitForMessages();
                 }
             }

@@ -19,7 +19,6 @@ using ElvoNor.Models.Updater;
 using ElvoNor.Core.Web;
 using ElvoNor.Core.Web.Services;
 using Microsoft.ApplicationInsights.Extensibility;
-using ElvoNor.Models.Rennerel.Compiler;
 using ElvoNor.Models.Workspace;
 using ElvoNor.Models.Progress;
 

@@ -518,6 +518,16 @@ namespace ElvoNor.ViewModels
             await InstallToolProcess(_m, skipDependencies);
         }
 
+        /// <summary>
+        /// The downloaded installer whose name plus ".exe" is the tool's FullName, else one that
+        /// the store downloads first.
+        /// </summary>
+        private static ZentalioToolInstaller DefaultInstaller(ZentalioTool tool)
+        {
+            return tool.Installers.Find(x => x.Name + ".exe" == tool.FullName)
+                ?? new ZentalioToolInstaller { Name = Path.GetFileNameWithoutExtension(tool.FullName), ZentalioTool = tool };
+        }
+
         private async Task InstallToolProcess(
             ZentalioTool baseZentalioTool,
             bool skipDependencies = false,
@@ -531,8 +541,8 @@ namespace ElvoNor.ViewModels
             if (baseZentalioToolInstaller == null)
             {
                 // With no specific installer given, the default one is the installer whose name
-                // plus ".exe" equals the tool's FullName. Find returns null when none matches.
-                zentalioToolInstallersToInstall.Add(baseZentalioTool.Installers.Find(x => x.Name + ".exe" == baseZentalioTool.FullName));
+                // plus ".exe" equals the tool's FullName.
+                zentalioToolInstallersToInstall.Add(DefaultInstaller(baseZentalioTool));
             }
             else
             {
@@ -551,7 +561,7 @@ namespace ElvoNor.ViewModels
 
                 // Second-level dependencies of each missing direct dependency are added too.
                 // Walking the list backwards lets RemoveAt(i) shrink it safely. Duplicates can be
-                // added here and are filtered later by the Contains check on installers.
+                // added here and are filtered later by the check on the installers' tools.
                 var x = _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList();
                 for (int i = x.Count - 1; i >= 0; i--)
                 {
@@ -597,8 +607,8 @@ namespace ElvoNor.ViewModels
                     {
                         foreach (var tool in dependenciesToInstall)
                         {
-                            var _Installer = tool.Installers.Find(x => x.Name + ".exe" == tool.FullName);
-                            if (zentalioToolInstallersToInstall.Contains(_Installer) == false)
+                            var _Installer = DefaultInstaller(tool);
+                            if (zentalioToolInstallersToInstall.Any(x => x.ZentalioTool == tool) == false)
                             {
                                 // Dependencies are inserted at the front, so they install before
                                 // the tool that needs them.

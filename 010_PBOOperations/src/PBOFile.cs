@@ -75,18 +75,8 @@ namespace PBOOperations
 
             using (SHA1 Sha = SHA1.Create())
             {
-                byte[] Buffer = new byte[81920];
-                long BytesLeft = _Contents.DataBlockEnd;
-                _PBOStream.Seek(0, SeekOrigin.Begin);
-                while (BytesLeft > 0)
-                {
-                    int BytesRead = _PBOStream.Read(Buffer, 0, (int)Math.Min(Buffer.Length, BytesLeft));
-                    if (BytesRead == 0)
-                        throw new EndOfStreamException();
-                    Sha.TransformBlock(Buffer, 0, BytesRead, null, 0);
-                    BytesLeft -= BytesRead;
-                }
-                Sha.TransformFinalBlock(Buffer, 0, 0);
+                ReadArchive(0, _Contents.DataBlockEnd, (Buffer, BytesRead) => Sha.TransformBlock(Buffer, 0, BytesRead, null, 0));
+                Sha.TransformFinalBlock(new byte[0], 0, 0);
                 return Sha.Hash;
             }
         }
@@ -119,26 +109,33 @@ namespace PBOOperations
             _Contents = new PBOContents();
             _Contents.Deserialize(PBOReader);
 
-            byte[] Buffer = new byte[81920];
             foreach (PBOHeaderEntry PboEntry in _Contents.HeaderEntries)
             {
                 OnOperationProgress?.Invoke(this, new PBOEventArgs(PboEntry.FileName));
                 string EntryPath = Path.Combine(DirectoryPath, PboEntry.FileName.Replace('\\', Path.DirectorySeparatorChar));
                 Directory.CreateDirectory(Path.GetDirectoryName(EntryPath));
 
-                _PBOStream.Seek(PboEntry.DataOffset, SeekOrigin.Begin);
                 using (FileStream EntryStream = new FileStream(EntryPath, FileMode.Create, FileAccess.Write))
                 {
-                    int BytesLeft = PboEntry.DataSize;
-                    while (BytesLeft > 0)
-                    {
-                        int BytesRead = _PBOStream.Read(Buffer, 0, Math.Min(Buffer.Length, BytesLeft));
-                        if (BytesRead == 0)
-                            throw new EndOfStreamException();
-                        EntryStream.Write(Buffer, 0, BytesRead);
-                        BytesLeft -= BytesRead;
-                    }
+                    ReadArchive(PboEntry.DataOffset, PboEntry.DataSize, (Buffer, BytesRead) => EntryStream.Write(Buffer, 0, BytesRead));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Hands Count bytes of the archive from Offset on to Consume, a block at a time.
+        /// </summary>
+        private void ReadArchive(long Offset, long Count, Action<byte[], int> Consume)
+        {
+            byte[] Buffer = new byte[81920];
+            _PBOStream.Seek(Offset, SeekOrigin.Begin);
+            while (Count > 0)
+            {
+                int BytesRead = _PBOStream.Read(Buffer, 0, (int)Math.Min(Buffer.Length, Count));
+                if (BytesRead == 0)
+                    throw new EndOfStreamException();
+                Consume(Buffer, BytesRead);
+                Count -= BytesRead;
             }
         }
 

@@ -64,7 +64,7 @@ namespace ElvoNor.Models.Rennerel
             var licenseResponse = await _httpRequestController.RennerelZentalioService.GetAsyncAnalytics($"license?key={key}", "license");
             if (!licenseResponse.IsSuccessStatusCode)
             {
-                DialogTriggered?.Invoke(this, new DialogTriggeredEventArgs(Resource1.Error, string.Format(Resource1.StoreRequestFailed, (int)licenseResponse.StatusCode)));
+                OnRequestFailed((int)licenseResponse.StatusCode);
                 return Array.Empty<ZentalioDownloadFile>();
             }
             var answer = System.Text.Json.JsonSerializer.Deserialize<ZentalioAPIResponse>(await licenseResponse.Content.ReadAsStringAsync());
@@ -74,7 +74,7 @@ namespace ElvoNor.Models.Rennerel
             var downloadsResponse = await _httpRequestController.RennerelMarketWebService.GetAsyncAnalytics($"downloads?key={key}", "downloads");
             if (!downloadsResponse.IsSuccessStatusCode)
             {
-                DialogTriggered?.Invoke(this, new DialogTriggeredEventArgs(Resource1.Error, string.Format(Resource1.StoreRequestFailed, (int)downloadsResponse.StatusCode)));
+                OnRequestFailed((int)downloadsResponse.StatusCode);
                 return Array.Empty<ZentalioDownloadFile>();
             }
             var downloads = await downloadsResponse.Content.ReadAsStringAsync();
@@ -82,6 +82,11 @@ namespace ElvoNor.Models.Rennerel
             await File.WriteAllTextAsync(MagicStrings.AiO_LocalRennerelTemp, downloads);
 
             return JsonConvert.DeserializeObject<ZentalioDownloadFile[]>(downloads);
+        }
+
+        private void OnRequestFailed(int status)
+        {
+            DialogTriggered?.Invoke(this, new DialogTriggeredEventArgs(Resource1.Error, string.Format(Resource1.StoreRequestFailed, status)));
         }
 
         /// <summary>
@@ -100,7 +105,7 @@ namespace ElvoNor.Models.Rennerel
                 int status = await _httpRequestController.RennerelMarketWebService.DownloadFileAnalytics(remoteUri, file, "download/" + fullName);
                 if (status != 200)
                 {
-                    DialogTriggered?.Invoke(this, new DialogTriggeredEventArgs(Resource1.Error, string.Format(Resource1.StoreRequestFailed, status)));
+                    OnRequestFailed(status);
                 }
             }
 

@@ -7,7 +7,7 @@ namespace PBOOperations
     {
         Uncompressed = 0x0,
         Encrypted = 0x43707273,
-        Product = 0x56657253
+        Product = 0x56657273
     }
 
     /// <summary>

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 namespace ConsoleTools.Tests
@@ -51,6 +54,46 @@ namespace ConsoleTools.Tests
 
             Assert.Equal(0, archive[dataEnd]);
             Assert.Equal(key, archive.Skip(dataEnd + 1).ToArray());
+        }
+
+        [Fact]
+        public void ArchiveInCommonLayoutUnpacksAndPackedOnesStartWithProductEntry()
+        {
+            string root = MonoProgram.NewFolder();
+            byte[] config = Encoding.ASCII.GetBytes("class CfgPatches {};");
+            byte[] readme = Encoding.ASCII.GetBytes("read me");
+            var bytes = new List<byte>();
+            void Entry(string name, int method, int size)
+            {
+                bytes.AddRange(Encoding.ASCII.GetBytes(name + "\0"));
+                foreach (int value in new[] { method, size, 0, 0, size })
+                {
+                    bytes.AddRange(BitConverter.GetBytes(value));
+                }
+            }
+            Entry("", 0x56657273, 0);
+            bytes.AddRange(Encoding.ASCII.GetBytes("prefix\0mymod\0\0"));
+            Entry("config.cpp", 0, config.Length);
+            Entry("data\\readme.txt", 0, readme.Length);
+            Entry("", 0, 0);
+            bytes.AddRange(config);
+            bytes.AddRange(readme);
+            bytes.Add(0);
+            using (var sha = SHA1.Create())
+            {
+                bytes.AddRange(sha.ComputeHash(bytes.Take(bytes.Count - 1).ToArray()));
+            }
+            string archive = Path.Combine(root, "known.pbo");
+            File.WriteAllBytes(archive, bytes.ToArray());
+            string target = Path.Combine(root, "out");
+
+            MonoProgram.Run(Program, null, "-unpack", archive, target);
+
+            Assert.Equal(config, File.ReadAllBytes(Path.Combine(target, "config.cpp")));
+            Assert.Equal(readme, File.ReadAllBytes(Path.Combine(target, "data", "readme.txt")));
+            Assert.Equal(2, Directory.GetFiles(target, "*", SearchOption.AllDirectories).Length);
+            byte[] packed = File.ReadAllBytes(PackSample(root, out _));
+            Assert.Equal(new byte[] { 0x00, 0x73, 0x72, 0x65, 0x56 }, packed.Take(5).ToArray());
         }
 
         [Fact]

@@ -106,6 +106,7 @@ namespace ElvoNor.ViewModels
                 _zentalioToolsInstallProfile.ProfilePath = importedObject;
                 await _zentalioToolsInstallProfile.Init();
             }
+            OnPropertyChanged(nameof(InstallProfile));
             ProgressViewModel.ProgressStop();
             Analytics.TelemetryClient.TrackMetric("Custom install profile load details", stopwatch.Elapsed.TotalMilliseconds, new Dictionary<string, string>());
         }

@@ -5,7 +5,7 @@ namespace ElvoNor.ViewModels
     /// <summary>
     /// Raises PropertyChanged for the view models' setters.
     /// </summary>
-    public abstract class ViewModelBase : IViewModel
+    public abstract class ViewModelBase : IViewModel, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -27,6 +27,8 @@ namespace ElvoNor
 
             _serviceProvider = ServiceProviderController.CreateServiceProvider();
 
+            // A file association starts the program with the profile or suite to import.
+            _serviceProvider.GetRequiredService<MainWindowViewModel>().StartupFile = e.Args.Length > 0 ? e.Args[0] : null;
             _serviceProvider.GetRequiredService<WindowService>()
                 .RegisterWindow(_serviceProvider.GetRequiredService<MainWindowViewModel>());
 

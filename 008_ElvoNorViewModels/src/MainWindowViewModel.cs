@@ -67,8 +67,14 @@ namespace ElvoNor.ViewModels
         public IUpdateInformation UpdateInformation => _updateInformationViewModel.Model;
 
         /// <summary>
+        /// The profile or suite that the program was started with, or null.
+        /// </summary>
+        public string StartupFile { get; set; }
+
+        /// <summary>
         /// Starts the background helper and waits for it before any request can go out, then
-        /// installs the VC redistributable when it is missing and loads the image library.
+        /// installs the VC redistributable when it is missing and loads the image library. Once
+        /// the helper is connected, a start-up file is imported in the custom profile window.
         /// </summary>
         public async Task WindowLoaded()
         {
@@ -94,6 +100,11 @@ namespace ElvoNor.ViewModels
                 await _assemblyLoader.TryLoadAssembly(ProgressViewModel.UpdateText);
             }
             ProgressViewModel.ProgressStop();
+
+            if (StartupFile != null && ClientPipe.ClientProcess != null)
+            {
+                await ((CustomProfileViewModel)WindowService.OpenWindow(WindowType.CustomProfile)).InitPage(StartupFile, true);
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using ElvoNor.Core.Enums;
 using ElvoNor.Views;
@@ -62,13 +63,13 @@ namespace ElvoNor.ViewModels
         }
 
         /// <summary>
-        /// Closes the window opened last.
+        /// Closes the active window, the one the user pressed in, or else the window opened last.
         /// </summary>
         public void CloseWindow()
         {
             if (_openWindows.Count == 0) return;
 
-            _openWindows[^1].Close();
+            (_openWindows.FirstOrDefault(x => x.IsActive) ?? _openWindows[^1]).Close();
         }
     }
 }

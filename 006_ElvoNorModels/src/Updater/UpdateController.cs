@@ -1,6 +1,7 @@
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using ElvoNor.Core;
 using ElvoNor.Core.Static;
 
 namespace ElvoNor.Models.Updater
@@ -11,16 +12,14 @@ namespace ElvoNor.Models.Updater
     public class UpdateController
     {
         private readonly IUpdateInformation _updateInformation;
-        private readonly ActionB _actionB;
 
-        public UpdateController(IUpdateInformation updateInformation, ActionB actionB)
+        public UpdateController(IUpdateInformation updateInformation)
         {
             _updateInformation = updateInformation;
-            _actionB = actionB;
         }
 
         /// <summary>
-        /// False when the download failed and nothing was started.
+        /// False when the download failed or the installer could not be started.
         /// </summary>
         public async Task<bool> Update()
         {
@@ -30,7 +29,17 @@ namespace ElvoNor.Models.Updater
                 return false;
             }
 
-            await _actionB.StartProcess(installer, "");
+            try
+            {
+                // Started elevated and not waited for, so the program can quit and let it replace
+                // the program's files.
+                Process.Start(new ProcessStartInfo(installer) { UseShellExecute = true, Verb = "runas" });
+            }
+            catch (Win32Exception)
+            {
+                // The elevation prompt was declined, or the file can't be started.
+                return false;
+            }
             return true;
         }
     }

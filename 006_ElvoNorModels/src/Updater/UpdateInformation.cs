@@ -75,14 +75,13 @@ namespace ElvoNor.Models.Updater
         public Branch Branch { get; private set; }
 
         /// <summary>
-        /// The stored version, else the program's own, which is then stored.
+        /// The running program's own version, stored when the stored one differs.
         /// </summary>
         public void Init()
         {
-            CurrentVersion = AIO_Registry.InstalledVersion;
-            if (CurrentVersion == "")
+            CurrentVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3) ?? "";
+            if (AIO_Registry.InstalledVersion != CurrentVersion)
             {
-                CurrentVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3) ?? "";
                 AIO_Registry.SetInstalledVersion(CurrentVersion);
             }
         }

@@ -26,9 +26,11 @@ namespace ElvoNor.ViewModels
         private GameInfoViewModel mGameInfoViewModel;
 
         /// <summary>
-        /// The workspace set up last, whose drive letter may be taken again.
+        /// The workspace set up last, whose drive letter may be taken again while it is still the
+        /// letter it was set up on, _currentLetter.
         /// </summary>
         private Workspace _currentWorkspace;
+        private Drive _currentLetter;
 
         ICommand addWorkspace;
         ICommand removeWorkspace;
@@ -166,10 +168,12 @@ namespace ElvoNor.ViewModels
                     if (workspace == null) return;
 
                     var environmentActions = workspace.GameInfo.EnvironmentActionsComponent;
-                    if (await environmentActions.RequirementChecks(workspace, BackgroundRunner, _currentWorkspace)
+                    var currentWorkspace = _currentWorkspace?.Letter == _currentLetter ? _currentWorkspace : null;
+                    if (await environmentActions.RequirementChecks(workspace, BackgroundRunner, currentWorkspace)
                         && await environmentActions.EnvironmentSetup(workspace, BackgroundRunner))
                     {
                         _currentWorkspace = workspace;
+                        _currentLetter = workspace.Letter;
                     }
                     ProgressViewModel.ProgressStop();
                 }));

@@ -5,7 +5,7 @@ namespace ElvoNor.Analytics
 {
     /// <summary>
     /// Telemetry client on a configuration of its own, disabled when the user turned telemetry off.
-    /// No connection string is set, so events stay on this machine.
+    /// No connection string is set, so no event is sent or kept.
     /// </summary>
     public class LiveMetrics : IAnalyzer
     {

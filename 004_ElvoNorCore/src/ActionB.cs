@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using ElvoNor.Analytics;
 using ElvoNor.Core.Pipes;
@@ -55,7 +56,7 @@ namespace ElvoNor.Core
             foreach (string _uninstaller in uninstallFiles)
             {
                 _inc++;
-                progressCallback.Invoke(string.Format(Resource1.UninstallingToolProgress, _inc, zentalioFolders.Length));
+                progressCallback.Invoke(string.Format(Resource1.UninstallingToolProgress, _inc, uninstallFiles.Length));
                 await backgroundRunner.SendRequest(_uninstaller + ",/S");
                 await backgroundRunner.WaitForMessages();
                 analyticsData.Add(_uninstaller, watch.Elapsed.TotalMilliseconds);
@@ -65,8 +66,16 @@ namespace ElvoNor.Core
             await Task.Delay(DelayTime);
             progressCallback.Invoke(Resource1.FinalizingUninstall);
 
+            // The uninstallers remove their registry keys when they finish; after a minute the
+            // tools still there are reported instead of success.
+            watch.Restart();
             while (AIO_Registry.ZentalioRegistryKeysFound())
             {
+                if (watch.Elapsed > TimeSpan.FromMinutes(1))
+                {
+                    dialogCallback.Invoke(Resource1.Error, string.Format(Resource1.UninstallNotFinished, string.Join(", ", AIO_Registry.FindInstalled().Select(x => x[0]))));
+                    return false;
+                }
                 await Task.Delay(DelayTime);
             }
 
@@ -79,9 +88,12 @@ namespace ElvoNor.Core
             return true;
         }
 
-        public async Task StartProcess(string _process, string _args, bool elevated = true, bool isPipe = false)
+        /// <summary>
+        /// False when the process could not be started, for example when elevation is declined.
+        /// </summary>
+        public async Task<bool> StartProcess(string _process, string _args, bool elevated = true, bool isPipe = false)
         {
-            await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 Process? _extraa = new Process();
                 _extraa.StartInfo.FileName = _process;
@@ -104,6 +116,7 @@ namespace ElvoNor.Core
                     if (isPipe)
                     {
                         _extraa.StartInfo.RedirectStandardOutput = true;
+                        _extraa.OutputDataReceived += OutputDataReceived;
                         _extraa.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                         _extraa.StartInfo.CreateNoWindow = true;
                     }
@@ -124,12 +137,18 @@ namespace ElvoNor.Core
                     }
                     else
                     {
+                        // The redirected output is drained, so a child that writes much of it
+                        // cannot block on a full pipe before it exits.
+                        if (_extraa.StartInfo.RedirectStandardOutput) _extraa.BeginOutputReadLine();
                         _extraa.WaitForExit();
+                        _extraa.Dispose();
                     }
+                    return true;
                 }
                 catch (Exception e)
                 {
                     _analytics.TelemetryClient.TrackException(e);
+                    return false;
                 }
             });
         }
@@ -157,7 +176,10 @@ namespace ElvoNor.Core
                 }
             }
 
-            await StartProcess(_targetFile, "/q /norestart");
+            if (!await StartProcess(_targetFile, "/q /norestart"))
+            {
+                return false;
+            }
 
             if (!Directory.Exists(@"C:\Program Files (x86)\Zentalio\DePboTools\bin"))
             {

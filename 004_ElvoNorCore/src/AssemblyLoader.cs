@@ -24,10 +24,12 @@ namespace ElvoNor.Core
             if (!File.Exists(assemblyFullName))
             {
                 callback.Invoke(Resource1.DownloadingImageLibrary);
-                await _httpRequestController.ZentalioCDNWebService.DownloadFileAnalytics(
+                int status = await _httpRequestController.ZentalioCDNWebService.DownloadFileAnalytics(
                     new Uri("zentalio-aio-installer-backgrounds-v1", UriKind.RelativeOrAbsolute),
                     assemblyFullName
                 );
+                // A failed download leaves no file, so there is nothing to load.
+                if (status != 200) return;
             }
 
             Assembly.LoadFrom(assemblyFullName);

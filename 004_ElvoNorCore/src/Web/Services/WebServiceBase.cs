@@ -59,7 +59,7 @@ namespace ElvoNor.Core.Web.Services
             }
 
             using Stream stream = await response.Content.ReadAsStreamAsync();
-            using FileStream fileStream = new FileInfo(_path).OpenWrite();
+            using FileStream fileStream = new FileInfo(_path).Create();
             await stream.CopyToAsync(fileStream);
 
             return _statusCode;

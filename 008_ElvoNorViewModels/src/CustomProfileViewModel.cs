@@ -459,16 +459,27 @@ namespace ElvoNor.ViewModels
                     var dirInfo = Directory.GetFiles(directory, "*uninstall*", SearchOption.AllDirectories).Where(x => x.Contains(tool.Name + ".")).ToArray();
 
                     // This takes the first matching uninstaller and runs it with the /S argument.
-                    // When no file matches, the array is empty and indexing it throws.
+                    // When no file matches, the user is told and the tool is left as it is.
+                    if (dirInfo.Length == 0)
+                    {
+                        DialogCallback(Resource1.Error, string.Format(Resource1.UninstallerNotFound, tool.Name, directory));
+                        continue;
+                    }
                     await BackgroundRunner.SendRequest(dirInfo[0] + ",/S", false);
                     await BackgroundRunner.WaitForMessages();
                     await Task.Delay(1000);
                     ProgressViewModel.UpdateText(Resource1.FinalizingUninstall);
                     // This polls every 100 ms until the tool's registry key is gone, so the state
-                    // is reset only after the uninstaller has actually finished. There is no
-                    // timeout.
+                    // is reset only after the uninstaller has actually finished. After a minute
+                    // the user is told that the tool is still installed.
+                    var watch = Stopwatch.StartNew();
                     while (AIO_Registry.ZentalioRegistrySpecificKeyFound(tool.Name) == true)
                     {
+                        if (watch.Elapsed > TimeSpan.FromMinutes(1))
+                        {
+                            DialogCallback(Resource1.Error, string.Format(Resource1.UninstallNotFinished, tool.Name));
+                            break;
+                        }
                         await Task.Delay(100);
                     }
                     tool.Included = false;
@@ -560,27 +571,29 @@ namespace ElvoNor.ViewModels
                     )
                 );
 
-                // Second-level dependencies of each missing direct dependency are added too.
-                // Walking the list backwards lets RemoveAt(i) shrink it safely. Duplicates can be
-                // added here and are filtered later by the check on the installers' tools.
+                // The missing dependencies of each missing dependency are added too, at every
+                // depth: each one not yet listed goes back onto the work list x, which is taken
+                // from its end.
                 var x = _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList();
-                for (int i = x.Count - 1; i >= 0; i--)
+                for (int i = x.Count - 1; i >= 0; i = x.Count - 1)
                 {
                     var _current = x[i];
-                    dependenciesToInstall.AddRange(
-                        _zentalioToolsInstallProfile.ResolveDependencies(_current).Where(
-                            x => x.IsUninstalled == true
-                        )
-                    );
                     x.RemoveAt(i);
+                    foreach (var _dependency in _zentalioToolsInstallProfile.ResolveDependencies(_current).Where(
+                            x => x.IsUninstalled == true && !dependenciesToInstall.Contains(x)
+                        ))
+                    {
+                        dependenciesToInstall.Add(_dependency);
+                        x.Add(_dependency);
+                    }
                 }
-                // Every direct and second-level dependency gets locked after installation, whether
-                // or not it was installed just now.
-                foreach (var item in _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool))
+                // Every dependency, at any depth, gets locked after installation, whether or not
+                // it was installed just now.
+                dependenciesToLock.AddRange(_zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool));
+                for (int i = 0; i < dependenciesToLock.Count; i++)
                 {
-                    dependenciesToLock.Add(item);
                     dependenciesToLock.AddRange(
-                        _zentalioToolsInstallProfile.ResolveDependencies(item).Where(
+                        _zentalioToolsInstallProfile.ResolveDependencies(dependenciesToLock[i]).Where(
                             x => !dependenciesToLock.Contains(x)
                         )
                     );

@@ -86,8 +86,8 @@ namespace ElvoNor.Models.GameInfo
             get
             {
                 // An empty custom path falls back to the detected path, so the getter may return a
-                // value that was never set; serializing then saving can persist the detected path
-                // as custom.
+                // value that was never set; ShouldSerializeCustomGamePath keeps that value out of
+                // the saved workspace.
                 if (_customGamePath != "")
                 {
                     return _customGamePath;
@@ -111,6 +111,10 @@ namespace ElvoNor.Models.GameInfo
                 ActiveChanges?.Invoke(this, EventArgs.Empty);
             }
         }
+        /// <summary>
+        /// Newtonsoft.Json writes CustomGamePath only when one was set.
+        /// </summary>
+        public bool ShouldSerializeCustomGamePath() => _customGamePath != "";
         public bool OverwriteGameInformation
         {
             // Unlike the other setters, this raises notifications even when the value is

@@ -132,18 +132,20 @@ namespace ElvoNor.Models.ZentalioTools
         public void CheckForDependencies(ZentalioTool _m)
         {
             // Two lists from the same lookup: _tools collects the result, _nTools is the work list
-            // consumed backwards.
+            // consumed from its end.
             List<ZentalioTool> _tools = ResolveDependencies(_m);
             List<ZentalioTool> _nTools = ResolveDependencies(_m);
-            // This expands only one level beyond the direct dependencies, because results added to
-            // _tools are never pushed back onto _nTools. With A needing B and B needing C, A
-            // yields B and C, but a C needing D would not add D. Duplicates can appear and are
-            // harmless since each match is just set again.
-            for (int i = _nTools.Count - 1; i >= 0; i--)
+            // Each dependency not yet collected is pushed back onto _nTools, so the whole chain
+            // is followed: A needing B, B needing C and C needing D yields B, C and D.
+            for (int i = _nTools.Count - 1; i >= 0; i = _nTools.Count - 1)
             {
                 ZentalioTool _x = _nTools[i];
-                _tools.AddRange(ResolveDependencies(_x));
                 _nTools.RemoveAt(i);
+                foreach (var _d in ResolveDependencies(_x).Where(x => !_tools.Contains(x)))
+                {
+                    _tools.Add(_d);
+                    _nTools.Add(_d);
+                }
             }
 
             foreach (var _w in _tools)
@@ -272,8 +274,8 @@ namespace ElvoNor.Models.ZentalioTools
                 // Continue with creating file
                 var tempSuiteInstallDir = Path.Combine(MagicStrings.AiO_LocalDownloads, "tempzipfolder");
 
-                // The temp folder is reused and only deleted on success, so leftovers from an
-                // earlier failed run are zipped too.
+                // Leftovers from an earlier failed run are removed, so only this selection is zipped.
+                if (Directory.Exists(tempSuiteInstallDir)) Directory.Delete(tempSuiteInstallDir, true);
                 if (!Directory.Exists(tempSuiteInstallDir)) Directory.CreateDirectory(tempSuiteInstallDir);
 
                 // Copy installers
@@ -427,11 +429,15 @@ namespace ElvoNor.Models.ZentalioTools
         {
             List<ZentalioTool> _tools = ResolveDependencies(_m);
             List<ZentalioTool> _nTools = ResolveDependencies(_m);
-            for (int i = _nTools.Count - 1; i >= 0; i--)
+            for (int i = _nTools.Count - 1; i >= 0; i = _nTools.Count - 1)
             {
                 ZentalioTool _x = _nTools[i];
-                _tools.AddRange(ResolveDependencies(_x));
                 _nTools.RemoveAt(i);
+                foreach (var _d in ResolveDependencies(_x).Where(x => !_tools.Contains(x)))
+                {
+                    _tools.Add(_d);
+                    _nTools.Add(_d);
+                }
             }
 
             foreach (var _w in _tools)

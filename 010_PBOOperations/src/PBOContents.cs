@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 namespace PBOOperations
 {
@@ -127,16 +128,15 @@ namespace PBOOperations
         }
 
         /// <summary>
-        /// Every data offset moves by the change in name length, because the header grows or
-        /// shrinks by that many bytes ahead of all data. Returns that difference, which may be
+        /// Every data offset moves by the change in the name's byte count, because the header grows
+        /// or shrinks by that many bytes ahead of all data. Returns that difference, which may be
         /// negative.
         /// </summary>
         internal int ChangeEntryFileName(int EntryIndex, string NewFileName)
         {
             int FileNameLengthDiff;
-            // This is the character count. Offsets stay right only while the name's encoded byte
-            // count changes by the same amount.
-            FileNameLengthDiff = NewFileName.Length - _HeaderEntries[EntryIndex].FileName.Length;
+            // The names are counted in the bytes the header writes, not in characters.
+            FileNameLengthDiff = Encoding.Default.GetByteCount(NewFileName) - Encoding.Default.GetByteCount(_HeaderEntries[EntryIndex].FileName);
 
             _HeaderEntries[EntryIndex].ChangeProperty(PboEntryProperty.FileName, NewFileName);
 

@@ -62,7 +62,8 @@ namespace ElvoNor.Core.Static
         {
             get
             {
-                return Registry.CurrentUser.OpenSubKey(AIO_SUBKEY) != null;
+                using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+                return aioKey != null;
             }
         }
         public static bool AdvancedMode
@@ -176,7 +177,8 @@ namespace ElvoNor.Core.Static
             if (!Initialized) { return ""; }
 
             // A missing value reads as the empty string.
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.Version.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.Version.ToString().ToLower());
 
             return value == null ? "" : (string)value;
         }
@@ -185,7 +187,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return; }
 
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.Version.ToString().ToLower(), _version);
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.Version.ToString().ToLower(), _version);
         }
 
         /// <summary>
@@ -195,7 +198,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return 0; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.Locale.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.Locale.ToString().ToLower());
 
             if (value == null) { return 0; }
 
@@ -208,7 +212,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return; }
 
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.Locale.ToString().ToLower(), _language.ToString());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.Locale.ToString().ToLower(), _language.ToString());
         }
 
         /// <summary>
@@ -218,7 +223,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return Branch.Beta; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.UpdateBranch.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.UpdateBranch.ToString().ToLower());
 
             if (value == null) { return Branch.Beta; }
 
@@ -231,14 +237,16 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return; }
 
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.UpdateBranch.ToString().ToLower(), _branch.ToString());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.UpdateBranch.ToString().ToLower(), _branch.ToString());
         }
 
         private static string GetRennerelLicense()
         {
             if (!Initialized) { return ""; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.RennerelLicense.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.RennerelLicense.ToString().ToLower());
 
             if (value == null) { return ""; }
 
@@ -249,14 +257,16 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return; }
 
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.RennerelLicense.ToString().ToLower(), _license);
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.RennerelLicense.ToString().ToLower(), _license);
         }
 
         private static string GetDevelopmentKey()
         {
             if (!Initialized) { return ""; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.DevelopmentKey.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.DevelopmentKey.ToString().ToLower());
 
             if (value == null) { return ""; }
 
@@ -267,7 +277,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return; }
 
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.DevelopmentKey.ToString().ToLower(), _key);
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.DevelopmentKey.ToString().ToLower(), _key);
         }
 
         /// <summary>
@@ -277,7 +288,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return false; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(mode.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(mode.ToString().ToLower());
             if (value == null) {
 
                 switch (mode)
@@ -297,7 +309,8 @@ namespace ElvoNor.Core.Static
             if (!Initialized) { return; }
 
             int setValue = value ? 1 : 0;
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(mode.ToString().ToLower(), setValue);
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(mode.ToString().ToLower(), setValue);
         }
 
         /// <summary>
@@ -328,7 +341,8 @@ namespace ElvoNor.Core.Static
         {
             if (!Initialized) { return 1; }
 
-            var value = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY).GetValue(AiORegistryKey.WorkspaceIncrement.ToString().ToLower());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY);
+            var value = aioKey.GetValue(AiORegistryKey.WorkspaceIncrement.ToString().ToLower());
 
             if (value == null) { return 1; }
 
@@ -343,7 +357,8 @@ namespace ElvoNor.Core.Static
 
             // Read-then-write, so two concurrent callers can both store the same number.
             int increment = WorkspaceIncrement + 1;
-            Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true).SetValue(AiORegistryKey.WorkspaceIncrement.ToString().ToLower(), increment.ToString());
+            using RegistryKey aioKey = Registry.CurrentUser.OpenSubKey(AIO_SUBKEY, true);
+            aioKey.SetValue(AiORegistryKey.WorkspaceIncrement.ToString().ToLower(), increment.ToString());
         } 
 
         /// <summary>
@@ -403,7 +418,8 @@ namespace ElvoNor.Core.Static
                 for (int i = 0; i < _zentalioFolders.Length; i++)
                 {
                     String name = _zentalioFolders[i];
-                    var version = toolsKey.OpenSubKey(_zentalioFolders[i]).GetValue("version");
+                    using RegistryKey toolKey = toolsKey.OpenSubKey(_zentalioFolders[i]);
+                    var version = toolKey.GetValue("version");
                     String strVersion = (version == null) ? "000" : version.ToString();
                     installedToolsNames.Add(new String[] { name, strVersion });
 
@@ -428,7 +444,8 @@ namespace ElvoNor.Core.Static
                 _zentalioFolders = toolsKey.GetSubKeyNames();
                 if (_zentalioFolders.Length > 0)
                 {
-                    Init.ZentalioPath = (toolsKey.OpenSubKey(_zentalioFolders[0]).GetValue("Path") as string) + "\\docs";
+                    using RegistryKey toolKey = toolsKey.OpenSubKey(_zentalioFolders[0]);
+                    Init.ZentalioPath = (toolKey.GetValue("Path") as string) + "\\docs";
                 }
                 toolsKey.Close();
             }
@@ -466,7 +483,8 @@ namespace ElvoNor.Core.Static
 
             if (toolsKey != null)
             {
-                exists = toolsKey.OpenSubKey(toolName) != null;
+                using RegistryKey toolKey = toolsKey.OpenSubKey(toolName);
+                exists = toolKey != null;
                 toolsKey.Close();
             }
             return exists;
@@ -509,7 +527,7 @@ namespace ElvoNor.Core.Static
         public static void CleanupOldKeys()
         {
             // Deletes each tool subkey; DeleteSubKey throws if a subkey has its own children.
-            RegistryKey toolsKey = Registry.CurrentUser.OpenSubKey(ZENTALIO_REGISTRY_KEY, true);
+            using RegistryKey toolsKey = Registry.CurrentUser.OpenSubKey(ZENTALIO_REGISTRY_KEY, true);
 
             if (toolsKey != null)
             {
@@ -542,7 +560,8 @@ namespace ElvoNor.Core.Static
 
             if (toolsKey is null)
             {
-                Registry.CurrentUser.OpenSubKey(SOFTWARE, true).CreateSubKey("Zentalio");
+                using RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey(SOFTWARE, true);
+                softwareKey.CreateSubKey("Zentalio").Close();
                 toolsKey = Registry.CurrentUser.OpenSubKey(ZENTALIO_REGISTRY_KEY);
             }
 
@@ -551,13 +570,15 @@ namespace ElvoNor.Core.Static
 
             if (depboKey is null)
             {
-                Registry.CurrentUser.OpenSubKey(ZENTALIO_REGISTRY_KEY, true).CreateSubKey("DePbo");
+                using RegistryKey writableToolsKey = Registry.CurrentUser.OpenSubKey(ZENTALIO_REGISTRY_KEY, true);
+                writableToolsKey.CreateSubKey("DePbo").Close();
                 depboKey = toolsKey.OpenSubKey("DePbo", true);
             }
 
 
             depboKey.SetValue("headless", _state ? 1 : 0, RegistryValueKind.DWord);
             depboKey.Close();
+            toolsKey.Close();
         }
 
     }

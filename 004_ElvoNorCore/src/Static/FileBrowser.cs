@@ -10,7 +10,7 @@ namespace ElvoNor.Core.Static
         // Uses file save/saveas dialogs to grab the file save location from user
         public static string BrowseSave(string _filter)
         {
-            var browserSave = new SaveFileDialog();
+            using var browserSave = new SaveFileDialog();
             var browserFilepath = "";
             // Filter uses the WinForms "Label|*.ext" syntax; a malformed string throws.
             browserSave.Filter = _filter;
@@ -24,7 +24,7 @@ namespace ElvoNor.Core.Static
 
         public static string BrowseOpen(string _filter)
         {
-            var browserOpen = new OpenFileDialog();
+            using var browserOpen = new OpenFileDialog();
             var browserFilepath = "";
             browserOpen.Filter = _filter;
 

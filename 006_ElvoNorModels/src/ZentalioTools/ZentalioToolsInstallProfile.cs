@@ -276,7 +276,7 @@ namespace ElvoNor.Models.ZentalioTools
 
                 // Leftovers from an earlier failed run are removed, so only this selection is zipped.
                 if (Directory.Exists(tempSuiteInstallDir)) Directory.Delete(tempSuiteInstallDir, true);
-                if (!Directory.Exists(tempSuiteInstallDir)) Directory.CreateDirectory(tempSuiteInstallDir);
+                Directory.CreateDirectory(tempSuiteInstallDir);
 
                 // Copy installers
                 foreach (var _tool in ToolsProfiles)

@@ -20,9 +20,9 @@ namespace PBOOperations
         {
             List<byte> StrBytes = new List<byte>();
 
-            for(byte Owl = ReadByte(); Owl != 0; Owl = ReadByte())
+            for(byte StrByte = ReadByte(); StrByte != 0; StrByte = ReadByte())
             {
-                StrBytes.Add(Owl);
+                StrBytes.Add(StrByte);
             }
             // Uses the system default code page, so it must match the writer.
             return Encoding.Default.GetString(StrBytes.ToArray());

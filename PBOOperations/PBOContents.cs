@@ -77,13 +77,13 @@ namespace PBOOperations
                 long BlockStart = DataBlockEnd;
 
                 //reading checksum
-                int ChShSize = (int)(PBOReader.BaseStream.Length - BlockStart);
+                int ChecksumSize = (int)(PBOReader.BaseStream.Length - BlockStart);
                 // Whatever follows the last entry's data is kept as the checksum. With nothing
                 // left, _Checksum stays null.
-                if(ChShSize > 0)
+                if(ChecksumSize > 0)
                 {
                     PBOReader.BaseStream.Seek(BlockStart, SeekOrigin.Begin);
-                    _Checksum = PBOReader.ReadBytes(ChShSize);
+                    _Checksum = PBOReader.ReadBytes(ChecksumSize);
                 }
             }
             catch
@@ -149,9 +149,9 @@ namespace PBOOperations
             return FileNameLengthDiff;
         }
 
-        internal void ChangePboEntryPackingMethod(int EntryIndex, PboItemPackingMethod NewPackingMehod)
+        internal void ChangePboEntryPackingMethod(int EntryIndex, PboItemPackingMethod NewPackingMethod)
         {
-            _HeaderEntries[EntryIndex].ChangeProperty(PboEntryProperty.PackingMethod, NewPackingMehod);
+            _HeaderEntries[EntryIndex].ChangeProperty(PboEntryProperty.PackingMethod, NewPackingMethod);
         }
 
         internal void ChangePboEntryTimestamp(int EntryIndex, int NewTimestamp)

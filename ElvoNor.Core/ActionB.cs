@@ -95,19 +95,19 @@ namespace ElvoNor.Core
         {
             return await Task.Run(() =>
             {
-                Process? _extraa = new Process();
-                _extraa.StartInfo.FileName = _process;
-                _extraa.StartInfo.Arguments = _args;
+                Process _newProcess = new Process();
+                _newProcess.StartInfo.FileName = _process;
+                _newProcess.StartInfo.Arguments = _args;
                 if (elevated)
                 {
-                    _extraa.StartInfo.UseShellExecute = true;
-                    _extraa.StartInfo.Verb = "runas";
+                    _newProcess.StartInfo.UseShellExecute = true;
+                    _newProcess.StartInfo.Verb = "runas";
                     if (isPipe)
                     {
                         if (!AIO_Registry.BackgroundRunnerVisible)
                         {
-                            _extraa.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                            _extraa.StartInfo.CreateNoWindow = true;
+                            _newProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                            _newProcess.StartInfo.CreateNoWindow = true;
                         }
                     }
                 }
@@ -115,14 +115,14 @@ namespace ElvoNor.Core
                 {
                     if (isPipe)
                     {
-                        _extraa.StartInfo.RedirectStandardOutput = true;
-                        _extraa.OutputDataReceived += OutputDataReceived;
-                        _extraa.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                        _extraa.StartInfo.CreateNoWindow = true;
+                        _newProcess.StartInfo.RedirectStandardOutput = true;
+                        _newProcess.OutputDataReceived += OutputDataReceived;
+                        _newProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                        _newProcess.StartInfo.CreateNoWindow = true;
                     }
                     else
                     {
-                        _extraa.StartInfo.UseShellExecute = true;
+                        _newProcess.StartInfo.UseShellExecute = true;
                     }
                 }
 
@@ -130,18 +130,18 @@ namespace ElvoNor.Core
                 try
                 {
                     
-                    _extraa.Start();
+                    _newProcess.Start();
                     if (elevated & isPipe)
                     {
-                        ClientPipe.ClientProcess = _extraa;
+                        ClientPipe.ClientProcess = _newProcess;
                     }
                     else
                     {
                         // The redirected output is drained, so a child that writes much of it
                         // cannot block on a full pipe before it exits.
-                        if (_extraa.StartInfo.RedirectStandardOutput) _extraa.BeginOutputReadLine();
-                        _extraa.WaitForExit();
-                        _extraa.Dispose();
+                        if (_newProcess.StartInfo.RedirectStandardOutput) _newProcess.BeginOutputReadLine();
+                        _newProcess.WaitForExit();
+                        _newProcess.Dispose();
                     }
                     return true;
                 }
@@ -158,7 +158,7 @@ namespace ElvoNor.Core
             Console.WriteLine();
         }
 
-        public async Task<bool> DownloadAndInstallRedisVersion(Action<string, string> dialogCallback)
+        public async Task<bool> DownloadAndInstallRedistVersion(Action<string, string> dialogCallback)
         {
             string _target = "vs/16/release/vc_redist.x64.exe";
             Uri _remoteUri = new(_target, UriKind.RelativeOrAbsolute);

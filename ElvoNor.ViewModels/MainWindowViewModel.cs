@@ -89,10 +89,10 @@ namespace ElvoNor.ViewModels
                 await BackgroundRunner.WaitForClient();
             }
 
-            if (!AIO_Registry.ValidRedisVersion())
+            if (!AIO_Registry.ValidRedistVersion())
             {
                 ProgressViewModel.UpdateText(Resource1.InstallingRedistributable);
-                await ActionB.DownloadAndInstallRedisVersion(DialogCallback);
+                await ActionB.DownloadAndInstallRedistVersion(DialogCallback);
             }
 
             if (AIO_Registry.CustomBackgroundsMode)

@@ -491,10 +491,10 @@ namespace ElvoNor.Core.Static
         }
 
         /// <summary>
-        /// Checks if the locally installed redis key is outside of the older evergreen versions
+        /// Checks if the locally installed VC redistributable is outside of the older evergreen versions
         /// </summary>
         /// <returns>boolean - true or false</returns>
-        public static bool ValidRedisVersion()
+        public static bool ValidRedistVersion()
         {
 
 

@@ -66,10 +66,7 @@ namespace ElvoNor.Core.Static
         private static object AddPathToRegistryValue(object o)
         {
             string val = o.ToString();
-            var location = val.Length;
-            var startIndex = location - 1;
-            var count = location - startIndex;
-            if (location > 0 && val[startIndex..(startIndex + count)] != ";")
+            if (val.Length > 0 && val[^1..] != ";")
             {
                 val += ";";
             }
@@ -89,14 +86,7 @@ namespace ElvoNor.Core.Static
                 return false;
             }
 
-            bool hasPath = ContainsPath(o);
-
-            if (hasPath)
-            {
-                return true;
-            }
-
-            return false;
+            return ContainsPath(o);
         }
 
         private static bool SaveRegistryValue(object o)

@@ -18,8 +18,8 @@ namespace ElvoNor.Models.ZentalioTools
         string ProfilePath { get; set; }
 
         Task Init();
-        void CheckForDependencies(ZentalioTool _m);
-        List<ZentalioTool> ResolveDependencies(ZentalioTool _m);
+        void CheckForDependencies(ZentalioTool _zentalioTool);
+        List<ZentalioTool> ResolveDependencies(ZentalioTool _zentalioTool);
         string Save(string path = null, bool suite = false);
     }
 }

@@ -63,27 +63,27 @@ namespace ElvoNor.Models.ZentalioTools
             // constructor waits for Init before returning.
             ProgressTriggered?.Invoke(this, new ProgressTriggeredEventArgs(Localization.Resource1.FetchingIndDataFromRennerel));
 
-            ZentalioDownloadFile[] nDownloads = await _rennerelStore.GetAllDownloads(new RennerelLicense(), false);
+            ZentalioDownloadFile[] downloads = await _rennerelStore.GetAllDownloads(new RennerelLicense(), false);
 
             ProgressTriggered?.Invoke(this, new ProgressTriggeredEventArgs(string.Format(Localization.Resource1.ProcessingIndData, Localization.Resource1.Tools)));
             // Tools are added in the order the downloads arrive; no de-duplication by name is done
             // here.
-            foreach (var _x in nDownloads)
+            foreach (var _download in downloads)
             {
                 // Skip any download that contains "Zentalio AIO Install" in the names or "Zentalio_AiO_Installer_" in the full name
 
-                if (_x.fullName.Contains("Zentalio AIO Install.exe") || _x.fullName.Contains("Zentalio_AiO_Installer_")) continue;
+                if (_download.fullName.Contains("Zentalio AIO Install.exe") || _download.fullName.Contains("Zentalio_AiO_Installer_")) continue;
 
-                ToolsProfiles.Add(new ZentalioTool(_x, _toolsProfileCache, true));
+                ToolsProfiles.Add(new ZentalioTool(_download, _toolsProfileCache, true));
             }
 
             // Only tools that start locked are looked at; a tool stays locked while an included
             // tool that is not yet installed lists it as a dependency.
-            foreach (ZentalioTool _x in ToolsProfiles.Where(x => !x.IsUnlocked))
+            foreach (ZentalioTool _tool in ToolsProfiles.Where(x => !x.IsUnlocked))
             {
-                if (!UnlockCheck(_x, true))
+                if (!UnlockCheck(_tool, true))
                 {
-                    _x.IsUnlocked = true;
+                    _tool.IsUnlocked = true;
                 }
             }
 
@@ -98,12 +98,12 @@ namespace ElvoNor.Models.ZentalioTools
         {
             if (ToolsProfiles == null) return false;
 
-            int _pos = 0;
+            int _includedCount = 0;
             foreach (ZentalioTool _zentalioTool in ToolsProfiles)
             {
-                if (_zentalioTool.Included) _pos++;
+                if (_zentalioTool.Included) _includedCount++;
             }
-            return _pos > 0 ? true : false;
+            return _includedCount > 0;
         }
 
         /// <summary>
@@ -128,46 +128,46 @@ namespace ElvoNor.Models.ZentalioTools
         /// <summary>
         /// Determines what other tools are required (or should be disabled) if said tool is enabled or disabled
         /// </summary>
-        /// <param name="_m"></param>
-        public void CheckForDependencies(ZentalioTool _m)
+        /// <param name="_zentalioTool"></param>
+        public void CheckForDependencies(ZentalioTool _zentalioTool)
         {
-            // Two lists from the same lookup: _tools collects the result, _nTools is the work list
-            // consumed from its end.
-            List<ZentalioTool> _tools = ResolveDependencies(_m);
-            List<ZentalioTool> _nTools = ResolveDependencies(_m);
-            // Each dependency not yet collected is pushed back onto _nTools, so the whole chain
-            // is followed: A needing B, B needing C and C needing D yields B, C and D.
-            for (int i = _nTools.Count - 1; i >= 0; i = _nTools.Count - 1)
+            // Two lists from the same lookup: _tools collects the result, _toolsToFollow is the
+            // work list consumed from its end.
+            List<ZentalioTool> _tools = ResolveDependencies(_zentalioTool);
+            List<ZentalioTool> _toolsToFollow = ResolveDependencies(_zentalioTool);
+            // Each dependency not yet collected is pushed back onto _toolsToFollow, so the whole
+            // chain is followed: A needing B, B needing C and C needing D yields B, C and D.
+            for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
             {
-                ZentalioTool _x = _nTools[i];
-                _nTools.RemoveAt(i);
-                foreach (var _d in ResolveDependencies(_x).Where(x => !_tools.Contains(x)))
+                ZentalioTool _followed = _toolsToFollow[i];
+                _toolsToFollow.RemoveAt(i);
+                foreach (var _dependency in ResolveDependencies(_followed).Where(x => !_tools.Contains(x)))
                 {
-                    _tools.Add(_d);
-                    _nTools.Add(_d);
+                    _tools.Add(_dependency);
+                    _toolsToFollow.Add(_dependency);
                 }
             }
 
-            foreach (var _w in _tools)
+            foreach (var _requiredTool in _tools)
             {
-                foreach (var _q in ToolsProfiles)
+                foreach (var _profileTool in ToolsProfiles)
                 {
-                    if (_w.Name == _q.Name)
+                    if (_requiredTool.Name == _profileTool.Name)
                     {
                         // Including a tool forces its dependencies on and locks them, since
                         // IsUnlocked becomes false.
-                        if (_m.Included)
+                        if (_zentalioTool.Included)
                         {
-                            _q.Included = true;
-                            _q.IsUnlocked = !_m.Included;
+                            _profileTool.Included = true;
+                            _profileTool.IsUnlocked = !_zentalioTool.Included;
                         }
                         else
                         {
                             // Excluding a tool unlocks a dependency only when no other included
                             // tool still lists it.
-                            if (!UnlockCheck(_q))
+                            if (!UnlockCheck(_profileTool))
                             {
-                                _q.IsUnlocked = !_m.Included;
+                                _profileTool.IsUnlocked = !_zentalioTool.Included;
                             }
                         }
                     }
@@ -176,24 +176,25 @@ namespace ElvoNor.Models.ZentalioTools
         }
 
         /// <summary>
-        /// Returns true when any included tool with a non-empty dependency list names _m; with
-        /// checkInstalled, tools already installed (a state above NotInstalled) are ignored.
+        /// Returns true when any included tool with a non-empty dependency list names
+        /// _zentalioTool; with checkInstalled, tools already installed (a state above NotInstalled)
+        /// are ignored.
         /// </summary>
-        private bool UnlockCheck(ZentalioTool _m, bool checkInstalled = false)
+        private bool UnlockCheck(ZentalioTool _zentalioTool, bool checkInstalled = false)
         {
             bool _return = false;
-            foreach (var _i in ToolsProfiles)
+            foreach (var _tool in ToolsProfiles)
             {
                 // There was once a crash where theoretically all tools included dep would be null, and thus this would crash.
                 // But just found it admittedly would be better to stick it behind some checks and call it a day.
-                if (_i.Included && _i.Dependencies != null && _i.Dependencies.Count > 0)
+                if (_tool.Included && _tool.Dependencies != null && _tool.Dependencies.Count > 0)
                 {
-                    if (checkInstalled && _i.State > ZentalioToolState.NotInstalled)
+                    if (checkInstalled && _tool.State > ZentalioToolState.NotInstalled)
                     {
                         continue;
                     }
 
-                    if (_i.Dependencies.FindIndex(x => x == _m.Name) != -1)
+                    if (_tool.Dependencies.FindIndex(x => x == _zentalioTool.Name) != -1)
                     {
                         _return = true;
                     }
@@ -205,20 +206,20 @@ namespace ElvoNor.Models.ZentalioTools
         /// <summary>
         /// Determines what other tools are required (or should be disabled) if said tool is enabled or disabled
         /// </summary>
-        /// <param name="_m"></param>
-        public List<ZentalioTool> ResolveDependencies(ZentalioTool _m)
+        /// <param name="_zentalioTool"></param>
+        public List<ZentalioTool> ResolveDependencies(ZentalioTool _zentalioTool)
         {
             // A tool without dependencies, or with names matching no tool in the list, yields an
             // empty list.
             List<ZentalioTool> _return = new List<ZentalioTool>();
-            if (_m.Dependencies != null && _m.Dependencies.Count > 0)
+            if (_zentalioTool.Dependencies != null && _zentalioTool.Dependencies.Count > 0)
             {
                 // Get all the required tools of this specific tool
-                foreach (var _x in ToolsProfiles)
+                foreach (var _tool in ToolsProfiles)
                 {
-                    if (_m.Dependencies.Contains(_x.Name))
+                    if (_zentalioTool.Dependencies.Contains(_tool.Name))
                     {
-                        _return.Add(_x);
+                        _return.Add(_tool);
                     }
                 }
             }
@@ -378,15 +379,15 @@ namespace ElvoNor.Models.ZentalioTools
 
             ProgressTriggered?.Invoke(this, new ProgressTriggeredEventArgs(Localization.Resource1.FetchingIndDataFromRennerel));
 
-            ZentalioDownloadFile[] nDownloads = await _rennerelStore.GetAllDownloads(new RennerelLicense(), false);
+            ZentalioDownloadFile[] downloads = await _rennerelStore.GetAllDownloads(new RennerelLicense(), false);
 
             ProgressTriggered?.Invoke(this, new ProgressTriggeredEventArgs(string.Format(Localization.Resource1.ProcessingIndData, string.Empty)));
-            foreach (var _x in nDownloads)
+            foreach (var _download in downloads)
             {
                 // Skip any download that contains "Zentalio AIO Install" in the names or "Zentalio_AiO_Installer_" in the full name
-                if (_x.fullName.Contains("Zentalio AIO Install.exe") || _x.fullName.Contains("Zentalio_AiO_Installer_")) continue;
+                if (_download.fullName.Contains("Zentalio AIO Install.exe") || _download.fullName.Contains("Zentalio_AiO_Installer_")) continue;
 
-                ToolsProfiles.Add(new ZentalioTool(_x, _toolsProfileCache, true));
+                ToolsProfiles.Add(new ZentalioTool(_download, _toolsProfileCache, true));
             }
 
             IncludesTools = ProfileIncludesTools();
@@ -396,12 +397,12 @@ namespace ElvoNor.Models.ZentalioTools
         {
             if (ToolsProfiles == null) return false;
 
-            int _pos = 0;
+            int _includedCount = 0;
             foreach (ZentalioTool _zentalioTool in ToolsProfiles)
             {
-                if (_zentalioTool.Included) _pos++;
+                if (_zentalioTool.Included) _includedCount++;
             }
-            return _pos > 0 ? true : false;
+            return _includedCount > 0;
         }
 
         /// <summary>
@@ -424,38 +425,38 @@ namespace ElvoNor.Models.ZentalioTools
         /// <summary>
         /// Determines what other tools are required (or should be disabled) if said tool is enabled or disabled
         /// </summary>
-        /// <param name="_m"></param>
-        public void CheckForDependencies(ZentalioTool _m)
+        /// <param name="_zentalioTool"></param>
+        public void CheckForDependencies(ZentalioTool _zentalioTool)
         {
-            List<ZentalioTool> _tools = ResolveDependencies(_m);
-            List<ZentalioTool> _nTools = ResolveDependencies(_m);
-            for (int i = _nTools.Count - 1; i >= 0; i = _nTools.Count - 1)
+            List<ZentalioTool> _tools = ResolveDependencies(_zentalioTool);
+            List<ZentalioTool> _toolsToFollow = ResolveDependencies(_zentalioTool);
+            for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
             {
-                ZentalioTool _x = _nTools[i];
-                _nTools.RemoveAt(i);
-                foreach (var _d in ResolveDependencies(_x).Where(x => !_tools.Contains(x)))
+                ZentalioTool _followed = _toolsToFollow[i];
+                _toolsToFollow.RemoveAt(i);
+                foreach (var _dependency in ResolveDependencies(_followed).Where(x => !_tools.Contains(x)))
                 {
-                    _tools.Add(_d);
-                    _nTools.Add(_d);
+                    _tools.Add(_dependency);
+                    _toolsToFollow.Add(_dependency);
                 }
             }
 
-            foreach (var _w in _tools)
+            foreach (var _requiredTool in _tools)
             {
-                foreach (var _q in ToolsProfiles)
+                foreach (var _profileTool in ToolsProfiles)
                 {
-                    if (_w.Name == _q.Name)
+                    if (_requiredTool.Name == _profileTool.Name)
                     {
-                        if (_m.Included)
+                        if (_zentalioTool.Included)
                         {
-                            _q.Included = true;
-                            _q.IsUnlocked = !_m.Included;
+                            _profileTool.Included = true;
+                            _profileTool.IsUnlocked = !_zentalioTool.Included;
                         }
                         else
                         {
-                            if (!UnlockCheck(_q))
+                            if (!UnlockCheck(_profileTool))
                             {
-                                _q.IsUnlocked = !_m.Included;
+                                _profileTool.IsUnlocked = !_zentalioTool.Included;
                             }
                         }
                     }
@@ -464,18 +465,18 @@ namespace ElvoNor.Models.ZentalioTools
         }
 
         /// <summary>
-        /// Returns true when any included tool with dependencies still names _m.
+        /// Returns true when any included tool with dependencies still names _zentalioTool.
         /// </summary>
-        private bool UnlockCheck(ZentalioTool _m)
+        private bool UnlockCheck(ZentalioTool _zentalioTool)
         {
             bool _return = false;
-            foreach (var _i in ToolsProfiles)
+            foreach (var _tool in ToolsProfiles)
             {
                 // There was once a crash where theoretically all tools included dep would be null, and thus this would crash.
                 // But just found it admittedly would be better to stick it behind some checks and call it a day.
-                if (_i.Included && _i.Dependencies != null && _i.Dependencies.Count > 0)
+                if (_tool.Included && _tool.Dependencies != null && _tool.Dependencies.Count > 0)
                 {
-                    if (_i.Dependencies.FindIndex(x => x == _m.Name) != -1)
+                    if (_tool.Dependencies.FindIndex(x => x == _zentalioTool.Name) != -1)
                     {
                         _return = true;
                     }
@@ -487,18 +488,18 @@ namespace ElvoNor.Models.ZentalioTools
         /// <summary>
         /// Determines what other tools are required (or should be disabled) if said tool is enabled or disabled
         /// </summary>
-        /// <param name="_m"></param>
-        public List<ZentalioTool> ResolveDependencies(ZentalioTool _m)
+        /// <param name="_zentalioTool"></param>
+        public List<ZentalioTool> ResolveDependencies(ZentalioTool _zentalioTool)
         {
             List<ZentalioTool> _return = new List<ZentalioTool>();
-            if (_m.Dependencies != null && _m.Dependencies.Count > 0)
+            if (_zentalioTool.Dependencies != null && _zentalioTool.Dependencies.Count > 0)
             {
                 // Get all the required tools of this specific tool
-                foreach (var _x in ToolsProfiles)
+                foreach (var _tool in ToolsProfiles)
                 {
-                    if (_m.Dependencies.Contains(_x.Name))
+                    if (_zentalioTool.Dependencies.Contains(_tool.Name))
                     {
-                        _return.Add(_x);
+                        _return.Add(_tool);
                     }
                 }
             }

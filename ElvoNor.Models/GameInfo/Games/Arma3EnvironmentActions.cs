@@ -93,24 +93,24 @@ namespace ElvoNor.Models.GameInfo.Games
             // a3.pbo is extracted first and skipped in the loops below so it is not done twice.
             await ExtractPbo(GamePath, @"Addons\a3.pbo", workspace);
 
-            string[] addonsFolders = Directory.GetFiles(GamePath + "\\Addons", "*.pbo");
+            string[] addonsPbos = Directory.GetFiles(GamePath + "\\Addons", "*.pbo");
 
-            foreach (string _directory in addonsFolders)
+            foreach (string _pboFile in addonsPbos)
             {
                 // Matches by substring, so any path containing "a3.pbo" is skipped, not only the
                 // main file.
-                if (_directory.Contains("a3.pbo")) continue;
+                if (_pboFile.Contains("a3.pbo")) continue;
 
                 // filter mission pbos if not wanted
-                if (!workspace.GameInfo.ExtractMissions && (_directory.Contains("dubbing") || _directory.Contains("mission") || _directory.Contains("data_layers"))) continue;
+                if (!workspace.GameInfo.ExtractMissions && (_pboFile.Contains("dubbing") || _pboFile.Contains("mission") || _pboFile.Contains("data_layers"))) continue;
 
-                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace, true, "a3");
+                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace, true, "a3");
 
                 // Debug mode extracts only the first pbo of each group to keep runs short.
                 if (workspace.Debug == true) { break; }
             }
 
-            string[] _moFolders = new string[]
+            string[] _dlcFolders = new string[]
             {
                 "argo",
                 "curator",
@@ -126,19 +126,19 @@ namespace ElvoNor.Models.GameInfo.Games
                 "expansion",
             };
 
-            foreach (var item in _moFolders)
+            foreach (var item in _dlcFolders)
             {
                 var dir = GamePath + "\\" + item;
                 // Optional content folders are skipped when not installed.
                 if (!Directory.Exists(dir)) continue;
 
-                foreach (string _directory in Directory.GetFiles(dir + "\\Addons", "*.pbo"))
+                foreach (string _pboFile in Directory.GetFiles(dir + "\\Addons", "*.pbo"))
                 {
-                    if (_directory.Contains("a3.pbo")) continue;
+                    if (_pboFile.Contains("a3.pbo")) continue;
 
                     // filter mission pbos if not wanted
-                    if (workspace.GameInfo.ExtractMissions == false && (_directory.Contains("dubbing") || _directory.Contains("mission") || _directory.Contains("data_layers"))) continue;
-                    await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace, true, "a3");
+                    if (workspace.GameInfo.ExtractMissions == false && (_pboFile.Contains("dubbing") || _pboFile.Contains("mission") || _pboFile.Contains("data_layers"))) continue;
+                    await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace, true, "a3");
                     if (workspace.Debug == true) break;
                 }
 
@@ -146,11 +146,11 @@ namespace ElvoNor.Models.GameInfo.Games
             }
 
             // Dta pbos are extracted without the prefix arguments and regardless of Debug.
-            string[] _dtaFolders = Directory.GetFiles(GamePath + "\\Dta", "*.pbo");
+            string[] _dtaPbos = Directory.GetFiles(GamePath + "\\Dta", "*.pbo");
 
-            foreach (string _directory in _dtaFolders)
+            foreach (string _pboFile in _dtaPbos)
             {
-                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace);
+                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace);
             }
 
         }
@@ -158,9 +158,9 @@ namespace ElvoNor.Models.GameInfo.Games
         public async Task<bool> FixBullDozer(IWorkspace workspace)
         {
             // in case we symlinked using the bullzdozer
-            foreach (string _directory in Directory.GetFiles($"{workspace.Letter}:\\", "*.dll"))
+            foreach (string _dllFile in Directory.GetFiles($"{workspace.Letter}:\\", "*.dll"))
             {
-                File.Delete(_directory);
+                File.Delete(_dllFile);
             }
             File.Delete($"{workspace.Letter}:\\buldozer.exe");
             File.Delete($"{workspace.Letter}:\\steam_appid.txt");

@@ -87,28 +87,28 @@ namespace ElvoNor.Models.GameInfo.Games
             workspace.ProgressCallback(Localization.Resource1.ExtractingFolders);
 
             // Unlike Arma, every Addons pbo is extracted, with no mission filter.
-            string[] addonsFolders = Directory.GetFiles(GamePath + "\\Addons", "*.pbo");
+            string[] addonsPbos = Directory.GetFiles(GamePath + "\\Addons", "*.pbo");
 
-            foreach (string _directory in addonsFolders)
+            foreach (string _pboFile in addonsPbos)
             {
-                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace, true, "dz");
+                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace, true, "dz");
                 if (workspace.Debug == true) break;
             }
 
-            string[] _moFolders = new string[]
+            string[] _dlcFolders = new string[]
             {
                 "bliss"
             };
 
-            foreach (var item in _moFolders)
+            foreach (var item in _dlcFolders)
             {
                 var dir = GamePath + "\\" + item;
                 // Optional content folders are skipped when absent.
                 if (!Directory.Exists(dir)) continue;
 
-                foreach (string _directory in Directory.GetFiles(dir + "\\Addons", "*.pbo"))
+                foreach (string _pboFile in Directory.GetFiles(dir + "\\Addons", "*.pbo"))
                 {
-                    await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace, true, "dz");
+                    await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace, true, "dz");
                     if (workspace.Debug == true) break;
                 }
 
@@ -116,9 +116,9 @@ namespace ElvoNor.Models.GameInfo.Games
             }
 
             // DayZ Data Files (weapons, clothing, etc)
-            foreach (string _directory in Directory.GetFiles(GamePath + "\\Dta", "*.pbo"))
+            foreach (string _pboFile in Directory.GetFiles(GamePath + "\\Dta", "*.pbo"))
             {
-                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _directory), workspace);
+                await ExtractPbo(GamePath, Path.GetRelativePath(GamePath, _pboFile), workspace);
             }
 
         }

@@ -25,7 +25,7 @@ namespace ElvoNor.ViewModels
         private readonly IZentalioToolsInstallProfile _zentalioToolsInstallProfile;
 
         public CustomProfileViewModel(
-            MahApps.Metro.Controls.Dialogs.IDialogCoordinator dialogCoordinator,
+            IDialogCoordinator dialogCoordinator,
             IAnalyzer analytics,
             ActionB actionB,
             IBackgroundRunner backgroundRunner,
@@ -179,11 +179,11 @@ namespace ElvoNor.ViewModels
         /// Opens the link through the shell so the default handler takes it. Any failure is
         /// reported to telemetry rather than thrown.
         /// </summary>
-        private static void OpenLink(string v, IAnalyzer analytics)
+        private static void OpenLink(string link, IAnalyzer analytics)
         {
             try
             {
-                var processStartInfo = new ProcessStartInfo(v)
+                var processStartInfo = new ProcessStartInfo(link)
                 {
                     UseShellExecute = true,
                     Verb = "open"
@@ -213,7 +213,7 @@ namespace ElvoNor.ViewModels
             get
             {
                 return showToolInformation ?? (showToolInformation = new ActionCommand(
-                    _m => { PerformShowToolInformation((ZentalioTool)_m); }
+                    zentalioTool => { PerformShowToolInformation((ZentalioTool)zentalioTool); }
                 ));
             }
         }
@@ -222,9 +222,9 @@ namespace ElvoNor.ViewModels
         /// different tool replaces the panel contents, and any tool opens the panel when it is
         /// closed.
         /// </summary>
-        private void PerformShowToolInformation(ZentalioTool _m)
+        private void PerformShowToolInformation(ZentalioTool zentalioTool)
         {
-            if (_m == null)
+            if (zentalioTool == null)
             {
                 IsToolsInfoOpen = false;
                 Analytics.TelemetryClient.TrackEvent("Closed tool information for " + InfoToolName);
@@ -233,17 +233,17 @@ namespace ElvoNor.ViewModels
             if (IsToolsInfoOpen == false)
             {
                 IsToolsInfoOpen = !IsToolsInfoOpen;
-                InfoToolName = _m.Name;
-                InfoText = _m.Description;
-                CurrentInfoTool = _m;
+                InfoToolName = zentalioTool.Name;
+                InfoText = zentalioTool.Description;
+                CurrentInfoTool = zentalioTool;
                 Analytics.TelemetryClient.TrackEvent(
                     (IsToolsInfoOpen == true ? "Opened" : "Closed") +
-                    " tool information for " + _m.Name
+                    " tool information for " + zentalioTool.Name
                 );
             }
             else
             {
-                if (_m.Name == InfoToolName)
+                if (zentalioTool.Name == InfoToolName)
                 {
                     IsToolsInfoOpen = !IsToolsInfoOpen;
                     // InfoToolName is cleared so that the next click on the same tool counts as a
@@ -251,17 +251,17 @@ namespace ElvoNor.ViewModels
                     InfoToolName = null;
                     Analytics.TelemetryClient.TrackEvent(
                         (IsToolsInfoOpen == true ? "Opened" : "Closed") +
-                        " tool information for " + _m.Name
+                        " tool information for " + zentalioTool.Name
                     );
                 }
                 else
                 {
-                    InfoToolName = _m.Name;
-                    InfoText = _m.Description;
-                    CurrentInfoTool = _m;
+                    InfoToolName = zentalioTool.Name;
+                    InfoText = zentalioTool.Description;
+                    CurrentInfoTool = zentalioTool;
                     Analytics.TelemetryClient.TrackEvent(
                         (IsToolsInfoOpen == true ? "Opened" : "Closed") +
-                        " tool information for " + _m.Name
+                        " tool information for " + zentalioTool.Name
                     );
                 }
             }
@@ -339,14 +339,14 @@ namespace ElvoNor.ViewModels
                 if (toolsOnDependency.Count > 0)
                 {
                     string msg = string.Format(Resource1.ToolIsDependency, toolsOnDependency.First().Name);
-                    var result1 = await DialogCoordinator.ShowMessageAsync(
+                    var dependencyWarningResult = await DialogCoordinator.ShowMessageAsync(
                         this,
                         Resource1.Warning,
                         msg
                     );
                     // An affirmative answer to the dependency warning stops the uninstall; any
                     // other result goes on.
-                    if (result1 == MessageDialogResult.Affirmative)
+                    if (dependencyWarningResult == MessageDialogResult.Affirmative)
                     {
                         return;
                     }
@@ -456,16 +456,16 @@ namespace ElvoNor.ViewModels
                     // file matches when its name contains "uninstall" and the tool name followed
                     // by a dot.
                     var directory = Path.Combine(Directory.GetParent("C:\\Program Files (x86)\\Zentalio\\DePboTools\\bin").FullName, "docs");
-                    var dirInfo = Directory.GetFiles(directory, "*uninstall*", SearchOption.AllDirectories).Where(x => x.Contains(tool.Name + ".")).ToArray();
+                    var uninstallers = Directory.GetFiles(directory, "*uninstall*", SearchOption.AllDirectories).Where(x => x.Contains(tool.Name + ".")).ToArray();
 
                     // This takes the first matching uninstaller and runs it with the /S argument.
                     // When no file matches, the user is told and the tool is left as it is.
-                    if (dirInfo.Length == 0)
+                    if (uninstallers.Length == 0)
                     {
                         DialogCallback(Resource1.Error, string.Format(Resource1.UninstallerNotFound, tool.Name, directory));
                         continue;
                     }
-                    await BackgroundRunner.SendRequest(dirInfo[0] + ",/S", false);
+                    await BackgroundRunner.SendRequest(uninstallers[0] + ",/S", false);
                     await BackgroundRunner.WaitForMessages();
                     await Task.Delay(1000);
                     ProgressViewModel.UpdateText(Resource1.FinalizingUninstall);
@@ -520,14 +520,14 @@ namespace ElvoNor.ViewModels
             get
             {
                 return installTool ?? (installTool = new ActionCommand(
-                    async _m => { await PerformInstallTool((ZentalioTool)_m); }
+                    async zentalioTool => { await PerformInstallTool((ZentalioTool)zentalioTool); }
                 ));
             }
         }
-        private async Task PerformInstallTool(ZentalioTool _m, bool skipDependencies = false)
+        private async Task PerformInstallTool(ZentalioTool zentalioTool, bool skipDependencies = false)
         {
-            Analytics.TelemetryClient.TrackEvent("Installing tool " + _m.Name + " version " + _m.LatestVersion);
-            await InstallToolProcess(_m, skipDependencies);
+            Analytics.TelemetryClient.TrackEvent("Installing tool " + zentalioTool.Name + " version " + zentalioTool.LatestVersion);
+            await InstallToolProcess(zentalioTool, skipDependencies);
         }
 
         /// <summary>
@@ -572,19 +572,19 @@ namespace ElvoNor.ViewModels
                 );
 
                 // The missing dependencies of each missing dependency are added too, at every
-                // depth: each one not yet listed goes back onto the work list x, which is taken
-                // from its end.
-                var x = _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList();
-                for (int i = x.Count - 1; i >= 0; i = x.Count - 1)
+                // depth: each one not yet listed goes back onto the work list _toolsToFollow,
+                // which is taken from its end.
+                var _toolsToFollow = _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList();
+                for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
                 {
-                    var _current = x[i];
-                    x.RemoveAt(i);
+                    var _current = _toolsToFollow[i];
+                    _toolsToFollow.RemoveAt(i);
                     foreach (var _dependency in _zentalioToolsInstallProfile.ResolveDependencies(_current).Where(
                             x => x.IsUninstalled == true && !dependenciesToInstall.Contains(x)
                         ))
                     {
                         dependenciesToInstall.Add(_dependency);
-                        x.Add(_dependency);
+                        _toolsToFollow.Add(_dependency);
                     }
                 }
                 // Every dependency, at any depth, gets locked after installation, whether or not
@@ -621,12 +621,12 @@ namespace ElvoNor.ViewModels
                     {
                         foreach (var tool in dependenciesToInstall)
                         {
-                            var _Installer = DefaultInstaller(tool);
+                            var _installer = DefaultInstaller(tool);
                             if (zentalioToolInstallersToInstall.Any(x => x.ZentalioTool == tool) == false)
                             {
                                 // Dependencies are inserted at the front, so they install before
                                 // the tool that needs them.
-                                zentalioToolInstallersToInstall.Insert(0, _Installer);
+                                zentalioToolInstallersToInstall.Insert(0, _installer);
                             }
                         }
                     }
@@ -710,17 +710,17 @@ namespace ElvoNor.ViewModels
             get
             {
                 return includeItem ?? (includeItem = new ActionCommand(
-                    _m => { PerformIncludeItem((ZentalioTool)_m); }
+                    zentalioTool => { PerformIncludeItem((ZentalioTool)zentalioTool); }
                 ));
             }
         }
-        private void PerformIncludeItem(ZentalioTool _m)
+        private void PerformIncludeItem(ZentalioTool zentalioTool)
         {
             Analytics.TelemetryClient.TrackEvent(
-                (_m.Included == true ? "Including" : "Excluding") + " tool " +
-                _m.Name + " version " + _m.LatestVersion
+                (zentalioTool.Included == true ? "Including" : "Excluding") + " tool " +
+                zentalioTool.Name + " version " + zentalioTool.LatestVersion
             );
-            _zentalioToolsInstallProfile.CheckForDependencies(_m);
+            _zentalioToolsInstallProfile.CheckForDependencies(zentalioTool);
             _zentalioToolsInstallProfile.Save();
         }
 
@@ -729,17 +729,17 @@ namespace ElvoNor.ViewModels
             get
             {
                 return suiteLockItem ?? (suiteLockItem = new ActionCommand(
-                    _m => { PerformSuiteLockItem((ZentalioTool)_m); }
+                    zentalioTool => { PerformSuiteLockItem((ZentalioTool)zentalioTool); }
                 ));
             }
         }
-        private void PerformSuiteLockItem(ZentalioTool _m)
+        private void PerformSuiteLockItem(ZentalioTool zentalioTool)
         {
             Analytics.TelemetryClient.TrackEvent(
-                (_m.SuiteLocked == true ? "Suitelocking" : "Un-Suitelocking") + " tool " +
-                _m.Name + " version " + _m.LatestVersion
+                (zentalioTool.SuiteLocked == true ? "Suitelocking" : "Un-Suitelocking") + " tool " +
+                zentalioTool.Name + " version " + zentalioTool.LatestVersion
             );
-            _zentalioToolsInstallProfile.CheckForDependencies(_m);
+            _zentalioToolsInstallProfile.CheckForDependencies(zentalioTool);
             _zentalioToolsInstallProfile.Save();
         }
 
@@ -748,7 +748,7 @@ namespace ElvoNor.ViewModels
             get
             {
                 return updateTool ?? (updateTool = new ActionCommand(
-                    _m => { PerformUpdateTool((ZentalioTool)_m); }
+                    zentalioTool => { PerformUpdateTool((ZentalioTool)zentalioTool); }
                 ));
             }
         }
@@ -785,26 +785,26 @@ namespace ElvoNor.ViewModels
             get
             {
                 return downloadTool ?? (downloadTool = new ActionCommand(
-                    _m => { PerformDownloadTool((ZentalioTool)_m); }
+                    zentalioTool => { PerformDownloadTool((ZentalioTool)zentalioTool); }
                 ));
             }
         }
-        private async void PerformDownloadTool(ZentalioTool _m)
+        private async void PerformDownloadTool(ZentalioTool zentalioTool)
         {
-            Analytics.TelemetryClient.TrackEvent("Downloading tool " + _m.Name + " version " + _m.LatestVersion);
+            Analytics.TelemetryClient.TrackEvent("Downloading tool " + zentalioTool.Name + " version " + zentalioTool.LatestVersion);
             var _process = Resource1.Downloading;
-            ProgressViewModel.UpdateText(string.Format(Resource1.ProgressCombined2, _process, _m.Name));
+            ProgressViewModel.UpdateText(string.Format(Resource1.ProgressCombined2, _process, zentalioTool.Name));
             await Task.Delay(1);
             await _rennerelStore.DownloadAndInstallItemAsync(
-                _m.FullName,
-                _m.IsInstaller,
+                zentalioTool.FullName,
+                zentalioTool.IsInstaller,
                 ParentVM.RennerelInformation.License,
                 BackgroundRunner,
                 ""
             );
             await BackgroundRunner.WaitForMessages();
             await Task.Delay(100);
-            _m.GetInformation(false);
+            zentalioTool.GetInformation(false);
             ProgressViewModel.ProgressStop();
             _zentalioToolsInstallProfile.Save();
         }
@@ -814,15 +814,15 @@ namespace ElvoNor.ViewModels
             get
             {
                 return playTool ?? (playTool = new ActionCommand(
-                    _m => { PerformPlayTool((ZentalioTool)_m); }
+                    zentalioTool => { PerformPlayTool((ZentalioTool)zentalioTool); }
                 ));
             }
         }
 
-        private async void PerformPlayTool(ZentalioTool _m)
+        private async void PerformPlayTool(ZentalioTool zentalioTool)
         {
-            Analytics.TelemetryClient.TrackEvent("Starting tool " + _m.Name + " version " + _m.LatestVersion);
-            var toolPath = Path.Combine("C:\\Program Files (x86)\\Zentalio\\DePboTools\\bin", _m.Name);
+            Analytics.TelemetryClient.TrackEvent("Starting tool " + zentalioTool.Name + " version " + zentalioTool.LatestVersion);
+            var toolPath = Path.Combine("C:\\Program Files (x86)\\Zentalio\\DePboTools\\bin", zentalioTool.Name);
             await ActionB.StartProcess(toolPath, "", false);
         }
 
@@ -831,15 +831,15 @@ namespace ElvoNor.ViewModels
             get
             {
                 return playToolCommandLine ?? (playToolCommandLine = new ActionCommand(
-                    _m => { PerformPlayToolCommandLine((ZentalioTool)_m); }
+                    zentalioTool => { PerformPlayToolCommandLine((ZentalioTool)zentalioTool); }
                 ));
             }
         }
 
-        private async void PerformPlayToolCommandLine(ZentalioTool _m)
+        private async void PerformPlayToolCommandLine(ZentalioTool zentalioTool)
         {
-            Analytics.TelemetryClient.TrackEvent("Starting tool " + _m.Name + " version " + _m.LatestVersion);
-            var ToolList = new List<string>
+            Analytics.TelemetryClient.TrackEvent("Starting tool " + zentalioTool.Name + " version " + zentalioTool.LatestVersion);
+            var dosTools = new List<string>
             {
                 "DeAnm",
                 "DePew",
@@ -849,7 +849,7 @@ namespace ElvoNor.ViewModels
                 "DeWss",
                 "ExtractPbo"
             };
-            var toolArgument = _m.Name;
+            var toolArgument = zentalioTool.Name;
             // Only purely alphanumeric names are passed on, because the name becomes part of a
             // cmd.exe command line. Empty names are ignored.
             if (string.IsNullOrEmpty(toolArgument) || !toolArgument.All(char.IsLetterOrDigit))
@@ -858,7 +858,7 @@ namespace ElvoNor.ViewModels
             }
             // The listed tools are started through their "Dos" variant. For example, "DeRap"
             // becomes "DeRapDos".
-            if (ToolList.Contains(toolArgument))
+            if (dosTools.Contains(toolArgument))
             {
                 toolArgument = toolArgument + "Dos";
             }
@@ -876,14 +876,14 @@ namespace ElvoNor.ViewModels
             get
             {
                 return toolReadme ?? (toolReadme = new ActionCommand(
-                    _m => { PerformToolReadme((ZentalioTool)_m); }
+                    zentalioTool => { PerformToolReadme((ZentalioTool)zentalioTool); }
                 ));
             }
         }
-        private async void PerformToolReadme(ZentalioTool _m)
+        private async void PerformToolReadme(ZentalioTool zentalioTool)
         {
-            Analytics.TelemetryClient.TrackEvent("Opening tool readme for " + _m.Name + " version " + _m.LatestVersion);
-            var toolReadme = _m.ReadmePath;
+            Analytics.TelemetryClient.TrackEvent("Opening tool readme for " + zentalioTool.Name + " version " + zentalioTool.LatestVersion);
+            var toolReadme = zentalioTool.ReadmePath;
             await ActionB.StartProcess(toolReadme, "");
         }
 

@@ -67,12 +67,12 @@ namespace ElvoNor.ViewModels
         /// <summary>
         /// Only changes the message; unlike UpdateText it never swaps which panel is visible.
         /// </summary>
-        internal void SetProgressText(string v)
+        internal void SetProgressText(string message)
         {
-            Progress.Message = v;
+            Progress.Message = message;
         }
 
-        public void UpdateText(string v)
+        public void UpdateText(string message)
         {
             // The swap happens only on the first message, so repeated calls just update the text
             // while the bar stays up.
@@ -82,7 +82,7 @@ namespace ElvoNor.ViewModels
                 ShowMainGrid = Visibility.Hidden;
                 ProgressActive = !ProgressActive;
             }
-            SetProgressText(v);
+            SetProgressText(message);
         }
 
         public void ProgressStop()

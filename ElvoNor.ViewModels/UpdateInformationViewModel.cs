@@ -28,7 +28,7 @@ namespace ElvoNor.ViewModels
             _updateInformation = updateInformation;
         }
 
-        public ElvoNor.Models.Updater.IUpdateInformation Model
+        public IUpdateInformation Model
         {
             get
             {

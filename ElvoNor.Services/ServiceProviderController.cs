@@ -75,7 +75,7 @@ namespace ElvoNor.Services
             // The factory ignores the provider. It builds its own
             // CloudRoleNameTelemetryInitializer rather than the one registered on the previous
             // line.
-            _services.AddSingleton<IAnalyzer, LiveMetrics>(ImplementationFactory);
+            _services.AddSingleton<IAnalyzer, LiveMetrics>(CreateLiveMetrics);
 
             //Models Singletons
             _services.AddSingleton<CompatibilityController, CompatibilityController>();
@@ -105,7 +105,7 @@ namespace ElvoNor.Services
             _services.AddHttpClient<ZentalioBetaCDNWebService>().AddTransientHttpErrorPolicy(policyBuilder => policyBuilder.WaitAndRetryAsync(3, retryNumber => TimeSpan.FromSeconds(10)));
         }
 
-        private static LiveMetrics ImplementationFactory(IServiceProvider arg)
+        private static LiveMetrics CreateLiveMetrics(IServiceProvider serviceProvider)
         {
             // The telemetry mode is read from the registry once, when IAnalyzer is first resolved.
             // It is fixed for the life of that provider.
@@ -131,7 +131,7 @@ namespace ElvoNor.Services
 
             //ViewModel Singletons
             _services.AddSingleton<IDialogCoordinator, DialogCoordinator>();
-            _services.AddSingleton<IAnalyzer, LiveMetrics>(ImplementationFactory); 
+            _services.AddSingleton<IAnalyzer, LiveMetrics>(CreateLiveMetrics); 
 
             //Models Singletons
             _services.AddSingleton<CompatibilityController, CompatibilityController>();
@@ -160,7 +160,7 @@ namespace ElvoNor.Services
 
             //ViewModel Singletons
             _services.AddSingleton<IDialogCoordinator, DialogCoordinator>();
-            _services.AddSingleton<IAnalyzer, LiveMetrics>(ImplementationFactory); 
+            _services.AddSingleton<IAnalyzer, LiveMetrics>(CreateLiveMetrics); 
 
             //Models Singletons
             _services.AddSingleton<CompatibilityController, CompatibilityController>();

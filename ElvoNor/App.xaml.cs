@@ -21,8 +21,7 @@ namespace ElvoNor
         protected override void OnStartup(StartupEventArgs e)
         {
             // Runs before the service provider is built so settings and the display culture are in
-            // place before any window or view model is created. FirstRun is not awaited and may
-            // still be running.
+            // place before any window or view model is created.
             Init();
 
             _serviceProvider = ServiceProviderController.CreateServiceProvider();
@@ -47,9 +46,7 @@ namespace ElvoNor
         {
             // Load initial configuration
             if (!AIO_Registry.Initialized)
-#pragma warning disable 4014
                 Core.Static.Init.FirstRun();
-#pragma warning restore 4014
 
             // Setup EnumToListArguments converter
             EnumToListConverter.Assembly = typeof(App).Assembly;

@@ -37,10 +37,10 @@ namespace ElvoNor.Converters
         }
         static Branch GetBranch(Assembly assembly)
         {
-            var style = (assembly.GetCustomAttribute(typeof(UsedBranch)) as UsedBranch).Value;
+            var usedBranch = assembly.GetCustomAttribute<UsedBranch>().Value;
             // An attribute value that names no Branch member is treated as Stable, which keeps
             // Internal hidden.
-            if (!Enum.TryParse(style, out Branch branch))
+            if (!Enum.TryParse(usedBranch, out Branch branch))
             {
                 return Branch.Stable;
             }

@@ -65,14 +65,14 @@ namespace PBOConsole
                             if (Args[2] == "-dialog")
                             {
                                 String CurrentPath = Path.GetDirectoryName(Args[1]);
-                                FolderBrowserDialog MyFileDialog = new FolderBrowserDialog();
+                                FolderBrowserDialog MyFolderDialog = new FolderBrowserDialog();
                                 // The dialog opens in the archive's own folder.
-                                MyFileDialog.SelectedPath = CurrentPath;
-                                if (MyFileDialog.ShowDialog() == DialogResult.OK)
+                                MyFolderDialog.SelectedPath = CurrentPath;
+                                if (MyFolderDialog.ShowDialog() == DialogResult.OK)
                                 {
                                     // The chosen folder replaces the -dialog argument, so the
                                     // unpack call below uses it as the target.
-                                    Args[2] = MyFileDialog.SelectedPath;
+                                    Args[2] = MyFolderDialog.SelectedPath;
                                     // Add final backward slash if not found
                                     if (Args[2][Args[2].Length - 1] != '\\') Args[2] = String.Format("{0}\\", Args[2]);
                                     // The archive is unpacked into a subfolder named after it,
@@ -83,10 +83,10 @@ namespace PBOConsole
                                 else
                                 {
                                     // Cancelling the dialog exits without unpacking anything.
-                                    MyFileDialog.Dispose();
+                                    MyFolderDialog.Dispose();
                                     return;
                                 }
-                                MyFileDialog.Dispose();
+                                MyFolderDialog.Dispose();
                             }
                             PBOOperations.PBOFile MyPBO = new PBOOperations.PBOFile();
                             MyPBO.OnOperationProgress += new PBOOperations.PBOFile.PBOEventHandler(PBO_OnOperationProgress);

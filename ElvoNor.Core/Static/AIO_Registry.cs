@@ -380,7 +380,7 @@ namespace ElvoNor.Core.Static
         /// Moves values stored under the mixed-case member name to the lower-case name the getters
         /// use; values already lower-case are skipped because the mixed-case lookup finds nothing.
         /// </summary>
-        public static void UpdateKeysToLC(List<AiORegistryKey> keys)
+        public static void UpdateKeysToLowerCase(List<AiORegistryKey> keys)
         {
             if (!Initialized)
             {
@@ -507,11 +507,11 @@ namespace ElvoNor.Core.Static
 
             if (toolsKey is not null)
             {
-                string[] Split = ((string)toolsKey.GetValue("Version")).Replace("v", "").Split(".");
+                string[] versionParts = ((string)toolsKey.GetValue("Version")).Replace("v", "").Split(".");
                 // Current means at least 14.25.28508, for example 14.26.0 or 14.25.28508 pass,
                 // 14.25.28507 fails.
-                if (int.Parse(Split[0]) > 14 || (int.Parse(Split[0]) == 14 && int.Parse(Split[1]) > 25) ||
-                    (int.Parse(Split[0]) == 14 && int.Parse(Split[1]) == 25 && int.Parse(Split[2]) >= 28508))
+                if (int.Parse(versionParts[0]) > 14 || (int.Parse(versionParts[0]) == 14 && int.Parse(versionParts[1]) > 25) ||
+                    (int.Parse(versionParts[0]) == 14 && int.Parse(versionParts[1]) == 25 && int.Parse(versionParts[2]) >= 28508))
                 {
                     isCurrent = true;
                 }

@@ -12,7 +12,7 @@ namespace ElvoNor.Models.Compatibility
         public CompatibilityController()
         {
             // Older versions stored the values under their mixed-case names.
-            AIO_Registry.UpdateKeysToLC(Enum.GetValues<AIO_Registry.AiORegistryKey>().ToList());
+            AIO_Registry.UpdateKeysToLowerCase(Enum.GetValues<AIO_Registry.AiORegistryKey>().ToList());
         }
     }
 }

@@ -606,11 +606,11 @@ namespace ElvoNor.Models.ZentalioTools
         {
             string[] versions = {"N/A", "N/A"};
 
-            MatchCollection mc = Regex.Matches(fullName, @"(\d\.\d\d)");
+            MatchCollection matches = Regex.Matches(fullName, @"(\d\.\d\d)");
 
-            for (int i = 0; i < mc.Count; i++)
+            for (int i = 0; i < matches.Count; i++)
             {
-                versions[i] = mc[i].Value;
+                versions[i] = matches[i].Value;
             }
 
             return versions;

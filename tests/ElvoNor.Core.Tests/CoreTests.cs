@@ -10,7 +10,7 @@ using ElvoNor.Core;
 using ElvoNor.Core.Web.Services;
 using Xunit;
 
-namespace ElvoNorCore.Tests
+namespace ElvoNor.Core.Tests
 {
     public class CoreTests
     {

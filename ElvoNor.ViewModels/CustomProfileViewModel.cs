@@ -566,38 +566,18 @@ namespace ElvoNor.ViewModels
             var _process = Resource1.Installing;
             if (skipDependencies == false)
             {
-                dependenciesToInstall.AddRange(_zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(
-                        x => x.IsUninstalled == true
-                    )
-                );
-
                 // The missing dependencies of each missing dependency are added too, at every
-                // depth: each one not yet listed goes back onto the work list _toolsToFollow,
-                // which is taken from its end.
-                var _toolsToFollow = _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList();
-                for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
-                {
-                    var _current = _toolsToFollow[i];
-                    _toolsToFollow.RemoveAt(i);
-                    foreach (var _dependency in _zentalioToolsInstallProfile.ResolveDependencies(_current).Where(
-                            x => x.IsUninstalled == true && !dependenciesToInstall.Contains(x)
-                        ))
-                    {
-                        dependenciesToInstall.Add(_dependency);
-                        _toolsToFollow.Add(_dependency);
-                    }
-                }
+                // depth.
+                dependenciesToInstall = ZentalioToolsInstallProfile.FollowDependencies(
+                    _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool).Where(x => x.IsUninstalled == true).ToList(),
+                    dependency => _zentalioToolsInstallProfile.ResolveDependencies(dependency).Where(x => x.IsUninstalled == true)
+                );
                 // Every dependency, at any depth, gets locked after installation, whether or not
                 // it was installed just now.
-                dependenciesToLock.AddRange(_zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool));
-                for (int i = 0; i < dependenciesToLock.Count; i++)
-                {
-                    dependenciesToLock.AddRange(
-                        _zentalioToolsInstallProfile.ResolveDependencies(dependenciesToLock[i]).Where(
-                            x => !dependenciesToLock.Contains(x)
-                        )
-                    );
-                }
+                dependenciesToLock = ZentalioToolsInstallProfile.FollowDependencies(
+                    _zentalioToolsInstallProfile.ResolveDependencies(baseZentalioTool),
+                    _zentalioToolsInstallProfile.ResolveDependencies
+                );
                 if (dependenciesToInstall.Count > 0)
                 {
                     var result = await InstallDependenciesPrompt();

@@ -131,22 +131,9 @@ namespace ElvoNor.Models.ZentalioTools
         /// <param name="_zentalioTool"></param>
         public void CheckForDependencies(ZentalioTool _zentalioTool)
         {
-            // Two lists from the same lookup: _tools collects the result, _toolsToFollow is the
-            // work list consumed from its end.
-            List<ZentalioTool> _tools = ResolveDependencies(_zentalioTool);
-            List<ZentalioTool> _toolsToFollow = ResolveDependencies(_zentalioTool);
-            // Each dependency not yet collected is pushed back onto _toolsToFollow, so the whole
-            // chain is followed: A needing B, B needing C and C needing D yields B, C and D.
-            for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
-            {
-                ZentalioTool _followed = _toolsToFollow[i];
-                _toolsToFollow.RemoveAt(i);
-                foreach (var _dependency in ResolveDependencies(_followed).Where(x => !_tools.Contains(x)))
-                {
-                    _tools.Add(_dependency);
-                    _toolsToFollow.Add(_dependency);
-                }
-            }
+            // The whole chain is followed: A needing B, B needing C and C needing D yields B, C
+            // and D.
+            List<ZentalioTool> _tools = FollowDependencies(ResolveDependencies(_zentalioTool), ResolveDependencies);
 
             foreach (var _requiredTool in _tools)
             {
@@ -173,6 +160,27 @@ namespace ElvoNor.Models.ZentalioTools
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds to found, at any depth, the tools that dependenciesOf gives for those in it, each
+        /// once, and returns it. Each tool added goes onto a work list, taken from its end, whose
+        /// tools are followed in turn.
+        /// </summary>
+        public static List<ZentalioTool> FollowDependencies(List<ZentalioTool> found, Func<ZentalioTool, IEnumerable<ZentalioTool>> dependenciesOf)
+        {
+            List<ZentalioTool> _toolsToFollow = new List<ZentalioTool>(found);
+            for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
+            {
+                ZentalioTool _followed = _toolsToFollow[i];
+                _toolsToFollow.RemoveAt(i);
+                foreach (var _dependency in dependenciesOf(_followed).Where(x => !found.Contains(x)))
+                {
+                    found.Add(_dependency);
+                    _toolsToFollow.Add(_dependency);
+                }
+            }
+            return found;
         }
 
         /// <summary>
@@ -428,18 +436,7 @@ namespace ElvoNor.Models.ZentalioTools
         /// <param name="_zentalioTool"></param>
         public void CheckForDependencies(ZentalioTool _zentalioTool)
         {
-            List<ZentalioTool> _tools = ResolveDependencies(_zentalioTool);
-            List<ZentalioTool> _toolsToFollow = ResolveDependencies(_zentalioTool);
-            for (int i = _toolsToFollow.Count - 1; i >= 0; i = _toolsToFollow.Count - 1)
-            {
-                ZentalioTool _followed = _toolsToFollow[i];
-                _toolsToFollow.RemoveAt(i);
-                foreach (var _dependency in ResolveDependencies(_followed).Where(x => !_tools.Contains(x)))
-                {
-                    _tools.Add(_dependency);
-                    _toolsToFollow.Add(_dependency);
-                }
-            }
+            List<ZentalioTool> _tools = ZentalioToolsInstallProfile.FollowDependencies(ResolveDependencies(_zentalioTool), ResolveDependencies);
 
             foreach (var _requiredTool in _tools)
             {
